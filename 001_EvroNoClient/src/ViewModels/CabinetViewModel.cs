@@ -1,0 +1,269 @@
+using System;
+using System.ComponentModel;
+
+using EvroNo.Client.Helpers;
+using EvroNo.Common;
+using EvroNo.Common.Interfaces;
+using EvroNo.Common.Model;
+using EvroNo.Client.Interfaces;
+
+using ConditionOperatorType = EvroNo.Common.Model.ConditionOperators;
+
+namespace EvroNo.Client.ViewModels
+{
+	/// <summary>
+	/// Edit page for one cabinet; most properties write straight through to the wrapped Cabinet
+	/// model.
+	/// </summary>
+	public class CabinetViewModel : EditPageViewModel
+	{
+		private readonly Cabinet _cabinet;
+		private readonly IApplicationData _applicationData;
+		private readonly IApi _apiService;
+		private readonly IWindowService _windowService;
+
+		private readonly string[] _conditionOperators;
+		private readonly string[] _storageSizes;
+
+		private bool _canAddDocumentsIsEnabled;
+		private string _storageSize;
+		private int _maximumSize;
+
+		public CabinetViewModel(Cabinet cabinet, IApplicationData applicationData, IApi apiService, IWindowService windowService)
+		{
+			_cabinet = cabinet;
+			_applicationData = applicationData;
+			_apiService = apiService;
+			_windowService = windowService;
+
+			//Can not add documents to the sample cabinet.
+			CanAddDocumentsIsEnabled = cabinet.CabinetId != Constants.SampleCabinetId;
+
+			_conditionOperators = new[] { "=", "<>", ">", "<", ">=", "<=", "Contains", "In" };
+			_storageSizes = new[] { "MB", "GB", "TB" };
+
+			DisplayName = string.Format("Setup {0} Cabinets {0} {1}", ">", cabinet.CabinetName);
+			ImageUrl = "/Images/Medium/cabinet.png";
+
+			AddCancelToolbarItem();
+		}
+
+		public string[] ConditionOperators
+		{
+			get { return _conditionOperators; }
+		}
+
+		public Guid CabinetId
+		{
+			get { return _cabinet.CabinetId; }
+		}
+		public string CabinetName
+		{
+			get { return _cabinet.CabinetName; }
+			set
+			{
+				_cabinet.CabinetName = value;
+				OnPropertyChanged("CabinetName");
+			}
+		}
+		public bool CanSearch
+		{
+			// A null flag on the model shows as false.
+			get { return _cabinet.CanSearch ?? false; }
+			set
+			{
+				_cabinet.CanSearch = value;
+				OnPropertyChanged("CanSearch");
+			}
+		}
+		public bool CanAddDocuments
+		{
+			get { return _cabinet.CanAddDocuments ?? false; }
+			set
+			{
+				_cabinet.CanAddDocuments = value;
+				OnPropertyChanged("CanAddDocuments");
+			}
+		}
+		public string RootPath
+		{
+			get { return _cabinet.RootPath; }
+			set
+			{
+				_cabinet.RootPath = value;
+				OnPropertyChanged("RootPath");
+			}
+		}
+
+		/// <summary>
+		/// MaximumSize and StorageSize hold the limit as a whole number plus a unit; the byte value
+		/// is only built on Save.
+		/// </summary>
+		public int MaximumSize
+		{
+			get { return _maximumSize; }
+			set { UpdateProperty(ref _maximumSize, value, "MaximumSize"); }
+		}
+		public string[] StorageSizes
+		{
+			get { return _storageSizes; }
+		}
+		public string StorageSize
+		{
+			get { return _storageSize; }
+			set { UpdateProperty(ref _storageSize, value, "StorageSize"); }
+		}
+
+		public string ConditionValueA
+		{
+			get { return _cabinet.ConditionValueA; }
+			set
+			{
+				_cabinet.ConditionValueA = value;
+				OnPropertyChanged("ConditionValueA");
+			}
+		}
+		public string ConditionOperator
+		{
+			get { return GetConditionOperatorString(_cabinet.ConditionOperatorEnum); }
+			set
+			{
+				// Any text not listed, including null, is stored as Equals, which maps back to
+				// "=".
+				switch (value)
+				{
+					case "<>": _cabinet.ConditionOperatorEnum = ConditionOperatorType.NotEquals; break;
+					case ">": _cabinet.ConditionOperatorEnum = ConditionOperatorType.GreaterThan; break;
+					case ">=": _cabinet.ConditionOperatorEnum = ConditionOperatorType.GreaterThanEqual; break;
+					case "<": _cabinet.ConditionOperatorEnum = ConditionOperatorType.LessThan; break;
+					case "<=": _cabinet.ConditionOperatorEnum = ConditionOperatorType.LessThanEqual; break;
+					case "Contains": _cabinet.ConditionOperatorEnum = ConditionOperatorType.Contains; break;
+					case "In": _cabinet.ConditionOperatorEnum = ConditionOperatorType.In; break;
+					default: _cabinet.ConditionOperatorEnum = ConditionOperatorType.Equals; break;
+				}
+
+				OnPropertyChanged("ConditionOperator");
+			}
+		}
+		public string ConditionValueB
+		{
+			get { return _cabinet.ConditionValueB; }
+			set
+			{
+				_cabinet.ConditionValueB = value;
+				OnPropertyChanged("ConditionValueB");
+			}
+		}
+
+		public string SubPathPattern
+		{
+			get { return _cabinet.SubPathPattern; }
+			set
+			{
+				_cabinet.SubPathPattern = value;
+				OnPropertyChanged("SubPathPattern");
+			}
+		}
+
+		public bool CanAddDocumentsIsEnabled
+		{
+			get { return _canAddDocumentsIsEnabled; }
+			set { UpdateProperty(ref _canAddDocumentsIsEnabled, value, "CanAddDocumentsIsEnabled"); }
+		}
+
+		protected override void Refresh()
+		{
+			// A new cabinet has nothing on the server yet, so it is its own source; a failed fetch
+			// leaves the fields unchanged.
+			Cabinet cabinet = _cabinet.IsNew ? _cabinet : ApiHelper.MakeCall("Get Cabinet", () => _apiService.GetCabinet(_applicationData.SessionId, _cabinet.CabinetId));
+			if (cabinet == null)
+				return;
+
+			CabinetName = cabinet.CabinetName;
+			ConditionValueA = cabinet.ConditionValueA;
+			ConditionOperator = GetConditionOperatorString(cabinet.ConditionOperatorEnum);
+			ConditionValueB = cabinet.ConditionValueB;
+			RootPath = cabinet.RootPath;
+			CanSearch = cabinet.CanSearch ?? false;
+			CanAddDocuments = cabinet.CanAddDocuments ?? false;
+			SubPathPattern = cabinet.SubPathPattern;
+
+			// Picks the largest unit the size reaches and rounds down, e.g. 1610612736 bytes (1.5
+			// GB) shows as 1 GB, so saving without editing writes back 1073741824.
+			if (cabinet.MaximumSize >= 1099511627776L) // TB
+			{
+				MaximumSize = (int)(cabinet.MaximumSize / 1099511627776L);
+				StorageSize = "TB";
+			}
+			else if (cabinet.MaximumSize >= 1073741824L)// GB
+			{
+				MaximumSize = (int)(cabinet.MaximumSize / 1073741824L);
+				StorageSize = "GB";
+			}
+			else
+			{
+				MaximumSize = (int)(cabinet.MaximumSize / 1048576L);
+				StorageSize = "MB";
+			}
+		}
+		/// <summary>
+		/// Must stay the inverse of the ConditionOperator setter; unknown values show as "=".
+		/// </summary>
+		private static string GetConditionOperatorString(ConditionOperatorType conditionOperatorEnum)
+		{
+			switch (conditionOperatorEnum)
+			{
+				case ConditionOperatorType.NotEquals: return "<>";
+				case ConditionOperatorType.GreaterThan: return ">";
+				case ConditionOperatorType.GreaterThanEqual: return ">=";
+				case ConditionOperatorType.LessThan: return "<";
+				case ConditionOperatorType.LessThanEqual: return "<=";
+				case ConditionOperatorType.Contains: return "Contains";
+				case ConditionOperatorType.In: return "In";
+				default: return "=";
+			}
+		}
+
+		protected override bool Save()
+		{
+			if (!this.IsValid)
+				return false;
+
+			switch (StorageSize)
+			{
+				case "TB":
+					// The cast to long comes first so the multiply does not overflow int; for
+					// example 2 TB is 2199023255552 bytes.
+					_cabinet.MaximumSize = (long)MaximumSize * 1099511627776;
+					break;
+				case "GB":
+					_cabinet.MaximumSize = (long)MaximumSize * 1073741824;
+					break;
+				default:
+					_cabinet.MaximumSize = (long)MaximumSize * 1048576;
+					break;
+			}
+
+			Result result = _apiService.SaveCabinet(_applicationData.SessionId, _cabinet);
+			if (result.WasSuccessful)
+			{
+				_applicationData.RefreshDataSets(DataSets.Cabinets, _apiService);
+
+				// On success the page goes back to the previous one, as Cancel does.
+				OnShowLastPage();
+			}
+			else
+				_windowService.ShowMessage(result.Message, "Save Cabinet", GenericMessageBoxButton.OK, GenericMessageBoxIcon.Exclamation);
+
+			return result.WasSuccessful;
+		}
+
+		/// <summary>
+		/// Validation messages come from the Cabinet model.
+		/// </summary>
+		public override string this[string columnName]
+		{
+			get { return _cabinet[columnName]; }
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace EvroNo.Client.ViewModels
+{
+    public class TagEditorStringSingleChoiceEditableViewModel : TagEditorStringSingleChoiceViewModel
+    {
+    }
+}

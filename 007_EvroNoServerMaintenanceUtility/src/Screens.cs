@@ -1,0 +1,9 @@
+namespace EvroNo.Server.Maintenance.Utility
+{
+	public enum Screens
+	{
+		Login,
+		MainMenu,
+		DatabaseUpdate
+	}
+}
