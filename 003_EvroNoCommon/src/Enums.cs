@@ -47,7 +47,12 @@ namespace EvroNo.Common
         /// Critical information about an event that might lead to an unsatisfactory
         /// outcome, but the program should still be able to function.
         /// </summary>
-        Error
+        Error,
+
+        /// <summary>
+        /// Marks the program's own start and stop entries, which pass every filter.
+        /// </summary>
+        Internal
     }
 
     /// <summary>
@@ -116,7 +121,12 @@ namespace EvroNo.Common
         /// <summary>
         /// Task is used to rebuild the embedded search index
         /// </summary>
-        RebuildIndex
+        RebuildIndex,
+
+        /// <summary>
+        /// Task is used to take a statistical snapshot of a newly added cabinet
+        /// </summary>
+        CountCabinetSize
     }
 
     /// <summary>
@@ -263,6 +273,16 @@ namespace EvroNo.Common
         /// Indicates changes to the MetadataFields table or related tables.
         /// </summary>
         MetadataFields = 16 + 4 + 2,
+
+        /// <summary>
+        /// Indicates changes to the MetadataFieldChoices table.
+        /// </summary>
+        MetadataFieldChoices = 32,
+
+        /// <summary>
+        /// Indicates changes to the Documents table.
+        /// </summary>
+        Documents = 64,
 
         /// <summary>
         /// All sets.

@@ -58,10 +58,10 @@ namespace EvroNo.Server.Api
 			// Remove any cabinets that are full at the physical level
 			foreach (var cabinet in cabinets.ToArray())
 			{
-				var drive = _fileManager.GetDriveInfo(cabinet.RootPath);
+				var freeSpace = _fileManager.GetFreeSpace(cabinet.RootPath);
 				// This is checked per document only, so several documents saved at the same time
 				// could together exceed the free space.
-				if (drive.FreeSpace < document.Document.SizeOnDisk)
+				if (freeSpace < document.Document.SizeOnDisk)
 				{
 					// Remove it.
 					cabinets.Remove(cabinet);

@@ -11,11 +11,7 @@ using EvroNo.Common;
 using EvroNo.Common.Data;
 using EvroNo.Common.Data.Queries;
 using EvroNo.Common.Interfaces;
-using EvroNo.Common.Locales;
 using EvroNo.Common.Model;
-using EvroNo.Common.Pipeline;
-using EvroNo.Common.Utility;
-using PipelineStep = EvroNo.Common.Pipeline.PipelineStep;
 
 namespace EvroNo.Server.Api
 {

@@ -354,7 +354,7 @@ namespace EvroNo.Server.Api
                             throw new EvroNoException(string.Format(ErrorMessages.MetadataFieldRequired, field.MetadataFieldName));
                         }
                         break;
-                    case MetadataFieldTypes.Date:
+                    case MetadataFieldTypes.DateTime:
                         if (!meta.DateTimeValue.HasValue && (field.IsRequired ?? false))
                         {
                             throw new EvroNoException(string.Format(ErrorMessages.MetadataFieldRequired, field.MetadataFieldName));
@@ -435,7 +435,7 @@ namespace EvroNo.Server.Api
                             }
                         }
                         break;
-                    case MetadataFieldTypes.Text:
+                    case MetadataFieldTypes.String:
                         // A value made only of whitespace counts as missing for a required field.
                         if ((field.IsRequired ?? false) && string.IsNullOrWhiteSpace(meta.StringValue))
                         {

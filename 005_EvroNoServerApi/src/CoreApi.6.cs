@@ -18,7 +18,7 @@ using EvroNo.Common.Data.Queries;
 using EvroNo.Common.Interfaces;
 using EvroNo.Common.Model;
 using Document = EvroNo.Common.Model.Document;
-using Version = Lucene.Net.Util.Version;
+using Version = Lucene.Net.Util.LuceneVersion;
 
 namespace EvroNo.Server.Api
 {

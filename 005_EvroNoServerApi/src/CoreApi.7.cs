@@ -30,7 +30,7 @@ namespace EvroNo.Server.Api
             if (document == null)
                 throw new EvroNoException(ErrorMessages.DocumentNotFound);
 
-            if (!(UserHasDocumentPermission(session.UserId, document, DocumentPermissionTypes.None)))
+            if (!(UserHasDocumentPermission(session.UserId, document, DocumentPermissionTypes.Read)))
                 throw new EvroNoException(ErrorMessages.NotAuthorized);
 
             document.DateAccessed = DateTime.Now;
@@ -354,7 +354,7 @@ namespace EvroNo.Server.Api
                 case TaskTypes.RebuildIndex:
                     if (task.ObjectId == null)
                         throw new EvroNoException(ErrorMessages.InvalidTaskObjectId);
-                    var _cabinet = _dataStore.Cabinets.GetOne(new CabinetByIdQuery(task.ObjectIds[0]));
+                    var _cabinet = _dataStore.Cabinets.GetOne(new CabinetByIdQuery(task.ObjectId.Value));
                     if (_cabinet == null)
                         throw new EvroNoException(ErrorMessages.CabinetNotFound);
                     if (IsTaskOnPrimaryObjectCurrentUnderway(TaskTypes.RebuildIndex, task.ObjectId.Value))
@@ -362,6 +362,16 @@ namespace EvroNo.Server.Api
 
                     task.TaskDescription = string.Format("Rebuild index on {0} cabinet", _cabinet.CabinetName);
                     worker = new RebuildIndexTask(task, _dataStore, _logger, _indexManager, _fileManager);
+                    break;
+                case TaskTypes.CountCabinetSize:
+                    if (task.ObjectId == null)
+                        throw new EvroNoException(ErrorMessages.InvalidTaskObjectId);
+                    var cabinetToCount = _dataStore.Cabinets.GetOne(new CabinetByIdQuery(task.ObjectId.Value));
+                    if (cabinetToCount == null)
+                        throw new EvroNoException(ErrorMessages.CabinetNotFound);
+
+                    task.TaskDescription = string.Format("Count size of {0} cabinet", cabinetToCount.CabinetName);
+                    worker = new CountCabinetSizeTask(task, _dataStore, _logger, GetStatistics);
                     break;
                 default:
                     throw new EvroNoException(ErrorMessages.UnrecognizedTask);

@@ -10,10 +10,10 @@ using Lucene.Net.Documents;
 using DocumentSource = Lucene.Net.Documents.Document;
 
 using Lucene.Net.Index;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
 using Lucene.Net.Search;
 using Lucene.Net.Store;
-using Version = Lucene.Net.Util.Version;
+using Version = Lucene.Net.Util.LuceneVersion;
 using Directory = Lucene.Net.Store.Directory;
 using EvroNo.Common;
 using EvroNo.Common.Interfaces;
@@ -27,10 +27,10 @@ namespace EvroNo.Server.Api {
     /// </summary>
     public class LuceneIndexManager : IIndexManager {
         private readonly ILogger _logger;
-        private readonly StandardAnalyzer _analyzer;
+        private readonly ClassicAnalyzer _analyzer;
 
         public LuceneIndexManager() {
-            _analyzer = new StandardAnalyzer(Version.LUCENE_29);
+            _analyzer = new ClassicAnalyzer(Version.LUCENE_48);
             Path.Combine(Helper.GetProductFolder(), Constants.IndexFolder);
         }
 
@@ -41,7 +41,7 @@ namespace EvroNo.Server.Api {
 
         public bool IndexExists(string folder) {
             var directory = FSDirectory.Open(new DirectoryInfo(folder));
-            return IndexReader.IndexExists(directory);
+            return DirectoryReader.IndexExists(directory);
         }
 
         public bool CreateIndex(string folder) {
@@ -52,7 +52,7 @@ namespace EvroNo.Server.Api {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
                 // Passing create=true replaces any index already in the folder. Closing the writer
                 // commits an empty index, so IndexExists reports true afterwards.
-                writer = new IndexWriter(directory, _analyzer, true, IndexWriter.MaxFieldLength.UNLIMITED);
+                writer = new IndexWriter(directory, new IndexWriterConfig(Version.LUCENE_48, _analyzer) { OpenMode = OpenMode.CREATE });
 
                 if (_logger != null)
                     _logger.Log(string.Format("Created index ({0})", folder));
@@ -65,7 +65,7 @@ namespace EvroNo.Server.Api {
             }
             finally {
                 if (writer != null)
-                    writer.Close();
+                    writer.Dispose();
             }
 
             return successful;
@@ -96,8 +96,8 @@ namespace EvroNo.Server.Api {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
                 // Passing create=false needs an existing index. If there is none, the constructor
                 // throws and the method returns false.
-                writer = new IndexWriter(directory, _analyzer, false, IndexWriter.MaxFieldLength.UNLIMITED);
-                writer.Optimize();
+                writer = new IndexWriter(directory, new IndexWriterConfig(Version.LUCENE_48, _analyzer) { OpenMode = OpenMode.APPEND });
+                writer.ForceMerge(1);
 
                 successful = true;
             }
@@ -107,7 +107,7 @@ namespace EvroNo.Server.Api {
             }
             finally {
                 if (writer != null)
-                    writer.Close();
+                    writer.Dispose();
             }
 
             return successful;
@@ -123,7 +123,7 @@ namespace EvroNo.Server.Api {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
                 // A new index is created only when the folder has none, so the first insert into
                 // an empty folder works without calling CreateIndex.
-                writer = new IndexWriter(directory, _analyzer, !IndexExists(folder), IndexWriter.MaxFieldLength.UNLIMITED);
+                writer = new IndexWriter(directory, new IndexWriterConfig(Version.LUCENE_48, _analyzer) { OpenMode = OpenMode.CREATE_OR_APPEND });
 
                 foreach (var document in documents) {
                     insertCount++;
@@ -192,7 +192,7 @@ namespace EvroNo.Server.Api {
                                 // field, newest value first. For example "b" then "a" gives "a b".
                                 var existingField = doc.GetField(field.MetadataFieldName);
                                 if (existingField != null) {
-                                    value = value + " " + existingField.StringValue();
+                                    value = value + " " + existingField.GetStringValue();
                                     doc.RemoveField(field.MetadataFieldName);
                                 }
 
@@ -246,7 +246,7 @@ namespace EvroNo.Server.Api {
             }
             finally {
                 if (writer != null)
-                    writer.Close();
+                    writer.Dispose();
             }
 
             return successful;
@@ -261,17 +261,16 @@ namespace EvroNo.Server.Api {
         public bool DeleteDocuments(string folder, IEnumerable<Guid> documentIds) {
             var successful = false;
 
-            IndexReader reader = null;
+            IndexWriter writer = null;
             try {
                 // A missing index counts as success because there is nothing to delete.
                 if (IndexExists(folder)) {
                     var directory = FSDirectory.Open(new DirectoryInfo(folder));
-                    // A non-read-only reader is needed to delete. The deletions are committed when
-                    // it closes in finally.
-                    reader = IndexReader.Open(directory, false);
+                    // The deletions are committed when the writer closes in finally.
+                    writer = new IndexWriter(directory, new IndexWriterConfig(Version.LUCENE_48, _analyzer) { OpenMode = OpenMode.APPEND });
 
                     foreach (var documentId in documentIds)
-                        reader.DeleteDocuments(new Term("DocumentId", documentId.ToString()));
+                        writer.DeleteDocuments(new Term("DocumentId", documentId.ToString()));
                 }
 
                 successful = true;
@@ -281,8 +280,8 @@ namespace EvroNo.Server.Api {
                     _logger.Log(string.Format("Error updating index ({0}): {1}", folder, ex.Message), LogLevels.Error);
             }
             finally {
-                if (reader != null)
-                    reader.Close();
+                if (writer != null)
+                    writer.Dispose();
             }
 
             return successful;
@@ -295,7 +294,7 @@ namespace EvroNo.Server.Api {
                 if (searchTerms == null)
                     searchTerms = string.Empty;
 
-                var parser = new QueryParser(Version.LUCENE_29, "Content", _analyzer);
+                var parser = new QueryParser(Version.LUCENE_48, "Content", _analyzer);
                 Query query = null;
 
                 // Get user permissions
@@ -317,8 +316,8 @@ namespace EvroNo.Server.Api {
                         // Blank terms leave only the permission clause, so the search returns
                         // every document the user may read.
                         if (searchTerms.Trim().Length > 0)
-                            filteredQuery.Add(parser.Parse(searchTerms), BooleanClause.Occur.MUST);
-                        filteredQuery.Add(parser.Parse(permissions), BooleanClause.Occur.MUST);
+                            filteredQuery.Add(parser.Parse(searchTerms), Occur.MUST);
+                        filteredQuery.Add(parser.Parse(permissions), Occur.MUST);
                         query = filteredQuery;
                     }
                 }
@@ -326,21 +325,21 @@ namespace EvroNo.Server.Api {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
                 if (query == null)
                     query = parser.Parse(searchTerms);
-                var searcher = new IndexSearcher(directory, true); //read only
+                var searcher = new IndexSearcher(DirectoryReader.Open(directory)); //read only
 
                 var topDocs = searcher.Search(query, null, maximumHits);
                 // totalHits counts all matches and can exceed maximumHits. scoreDocs holds at most
                 // maximumHits entries, so the loop is bounded by both.
-                totalHits = topDocs.totalHits;
+                totalHits = topDocs.TotalHits;
 
                 for (var i = 0; i < totalHits && i < maximumHits; i++) {
-                    var document = searcher.Doc(topDocs.scoreDocs[i].doc);
+                    var document = searcher.Doc(topDocs.ScoreDocs[i].Doc);
                     var documentId = new Guid(document.Get("DocumentId"));
 
                     foundDocumentIds.Add(documentId);
                 }
 
-                searcher.Close();
+                searcher.IndexReader.Dispose();
             }
             catch (Exception ex) {
                 if (_logger != null)

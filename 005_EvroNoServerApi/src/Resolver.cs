@@ -238,13 +238,13 @@ namespace EvroNo.Server.Api
 					return c == 0;
 				case ConditionOperators.NotEqual:
 					return c != 0;
-				case ConditionOperators.Greater:
+				case ConditionOperators.GreaterThan:
 					return c > 0;
-				case ConditionOperators.Lesser:
+				case ConditionOperators.LessThan:
 					return c < 0;
-				case ConditionOperators.GreaterEqual:
+				case ConditionOperators.GreaterThanOrEqual:
 					return c > 0 || c == 0;
-				case ConditionOperators.LesserEqual:
+				case ConditionOperators.LessThanOrEqual:
 					return c < 0 || c == 0;
 			}
 

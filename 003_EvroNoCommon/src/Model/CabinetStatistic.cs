@@ -8,6 +8,14 @@ namespace EvroNo.Common.Model
     public class CabinetStatistic : BusinessObject
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="CabinetStatistic"/> class.
+        /// </summary>
+        public CabinetStatistic()
+        {
+            CabinetStatisticId = Guid.NewGuid();
+        }
+
+        /// <summary>
         /// Gets or sets the cabinet statistic id.
         /// </summary>
         public Guid CabinetStatisticId { get; set; }

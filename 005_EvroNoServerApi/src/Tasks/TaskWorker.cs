@@ -116,7 +116,7 @@ namespace EvroNo.Server.Api.Tasks
                 // block.
                 _dataStore.CreateContext();
                 Task.DateStarted = DateTime.Now;
-                Task.OutcomeEnum = TaskOutcomes.Processing;
+                Task.OutcomeEnum = TaskOutcomes.InProgress;
                 // The task row is inserted only when the thread starts, so it does not exist in
                 // the store before StartTask.
                 _dataStore.Tasks.Add(Task);
@@ -144,7 +144,7 @@ namespace EvroNo.Server.Api.Tasks
                 {
                     if (_logger != null)
                         _logger.Log("{0}: Finished successfully.", LogLevels.Info, Task.TaskDescription);
-                    Task.OutcomeEnum = TaskOutcomes.Succeeded;
+                    Task.OutcomeEnum = TaskOutcomes.Success;
                     Task.OutcomeDescription = "Finished successfully.";
                 }
             }
@@ -152,7 +152,7 @@ namespace EvroNo.Server.Api.Tasks
             {
                 if (_logger != null)
                     _logger.Log("{0}: Aborted due to exception: {1}", LogLevels.Info, Task.TaskDescription, ex.Message);
-                Task.OutcomeEnum = TaskOutcomes.Failed;
+                Task.OutcomeEnum = TaskOutcomes.Error;
                 Task.OutcomeDescription = string.Format("Aborted due to exception: {0}", ex.Message);
             }
             finally

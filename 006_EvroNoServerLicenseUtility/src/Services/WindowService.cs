@@ -97,18 +97,18 @@ namespace EvroNo.Server.License.Utility.Services
 
         public GenericMessageBoxResult ShowMessage(string message, string caption, GenericMessageBoxButton buttons)
         {
-            return ShowMessage(message, caption, buttons, GenericMessageBoxIcon.None);
+            return ShowMessage(message, caption, buttons, GenericMessageBoxIcon.Information);
         }
 
         /// <summary>
-        /// Only Warning changes the icon; None and any other value show the Asterisk image.
+        /// Only Warning changes the icon; Information and any other value show the Asterisk image.
         /// </summary>
         public GenericMessageBoxResult ShowMessage(string message, string caption, GenericMessageBoxButton buttons, GenericMessageBoxIcon icon)
         {
             MessageBoxButton messageBoxButtons;
             switch (buttons)
             {
-                case GenericMessageBoxButton.OKCancel:
+                case GenericMessageBoxButton.OkCancel:
                     messageBoxButtons = MessageBoxButton.OKCancel;
                     break;
                 case GenericMessageBoxButton.YesNo:
@@ -125,7 +125,7 @@ namespace EvroNo.Server.License.Utility.Services
             var messageBoxImage = MessageBoxImage.Asterisk;
             switch (icon)
             {
-                case GenericMessageBoxIcon.None:
+                case GenericMessageBoxIcon.Information:
                     messageBoxImage = MessageBoxImage.Asterisk;
                     break;
                 case GenericMessageBoxIcon.Warning:
@@ -149,7 +149,7 @@ namespace EvroNo.Server.License.Utility.Services
                     result = GenericMessageBoxResult.No;
                     break;
                 default:
-                    result = GenericMessageBoxResult.OK;
+                    result = GenericMessageBoxResult.Ok;
                     break;
             }
 

@@ -27,8 +27,8 @@ namespace EvroNo.Server.License.Utility.ViewModels
         #region Constructors
 
         /// <summary>
-        /// Only the close command is created here; the other command properties stay null, so
-        /// buttons bound to them do nothing.
+        /// Each licence command runs the License method of the same name and then reads the
+        /// licence again; the close command closes the window.
         /// </summary>
         public MainViewModel(IFileManager fileManager, ILogger logger)
         {
@@ -41,6 +41,10 @@ namespace EvroNo.Server.License.Utility.ViewModels
             // set title
             Title = string.Format("{0} - License Utility", Constants.ProductName);
 
+            ChangeSerialNumberCommand = new RelayCommand(ChangeSerialNumber);
+            ActivateCommand = new RelayCommand(Activate);
+            DeactivateCommand = new RelayCommand(Deactivate);
+            ResetCommand = new RelayCommand(Reset);
             CloseCommand = new RelayCommand(o => OnClose(false));
 
             RefreshInformation();

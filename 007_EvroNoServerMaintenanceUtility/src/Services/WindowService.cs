@@ -124,7 +124,7 @@ namespace EvroNo.Server.Maintenance.Utility.Services {
         /// Shows a message box displaying the specified message and buttons
         /// </summary>
         public GenericMessageBoxResult ShowMessage(string message, string caption, GenericMessageBoxButton buttons) {
-            return ShowMessage(message, caption, buttons, GenericMessageBoxIcon.None);
+            return ShowMessage(message, caption, buttons, GenericMessageBoxIcon.Information);
         }
 
         /// <summary>
@@ -134,10 +134,10 @@ namespace EvroNo.Server.Maintenance.Utility.Services {
             MessageBoxButton msgButton;
             // Any unlisted button value falls back to OK.
             switch (buttons) {
-                case GenericMessageBoxButton.OK:
+                case GenericMessageBoxButton.Ok:
                     msgButton = MessageBoxButton.OK;
                     break;
-                case GenericMessageBoxButton.OKCancel:
+                case GenericMessageBoxButton.OkCancel:
                     msgButton = MessageBoxButton.OKCancel;
                     break;
                 case GenericMessageBoxButton.YesNo:
@@ -152,9 +152,9 @@ namespace EvroNo.Server.Maintenance.Utility.Services {
             }
 
             MessageBoxImage img = MessageBoxImage.Asterisk;
-            // Only None and Error are mapped. Any other icon keeps the Asterisk default.
+            // Only Information and Error are mapped. Any other icon keeps the Asterisk default.
             switch (icon) {
-                case GenericMessageBoxIcon.None:
+                case GenericMessageBoxIcon.Information:
                     img = MessageBoxImage.Asterisk;
                     break;
                 case GenericMessageBoxIcon.Error:
@@ -163,7 +163,7 @@ namespace EvroNo.Server.Maintenance.Utility.Services {
             }
 
             MessageBoxResult res = MessageBox.Show(message, caption, msgButton, img);
-            // OK has no case of its own and, like any unlisted result, maps to None.
+            // OK has no case of its own and, like any unlisted result, maps to Ok.
             switch (res) {
                 case MessageBoxResult.Cancel:
                     return GenericMessageBoxResult.Cancel;
@@ -172,7 +172,7 @@ namespace EvroNo.Server.Maintenance.Utility.Services {
                 case MessageBoxResult.No:
                     return GenericMessageBoxResult.No;
                 default:
-                    return GenericMessageBoxResult.None;
+                    return GenericMessageBoxResult.Ok;
             }
         }
 

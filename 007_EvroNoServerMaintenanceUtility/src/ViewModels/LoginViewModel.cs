@@ -4,7 +4,6 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 
 	using System;
 	using System.Windows.Input;
-	using Models;
 	using Ninject;
 	using EvroNo.Common.Helpers;
 	using EvroNo.Common;

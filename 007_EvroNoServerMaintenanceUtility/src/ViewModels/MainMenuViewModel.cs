@@ -3,7 +3,6 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 	#region Using Directives
 
 	using System.Windows.Input;
-	using Models;
 	using Commands;
 
 	#endregion
@@ -14,6 +13,7 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 
 		public MainMenuViewModel()
 		{
+			this.UpdateDatabaseCommand = new RelayCommand(UpdateDatabase);
 		}
 		
 		#endregion
@@ -23,6 +23,15 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 		public ICommand UpdateDatabaseCommand { get; private set; }
 
 		public ViewModel NewPage { get; private set; }
+
+		#endregion
+
+		#region Methods
+
+		private static void UpdateDatabase(object parameter)
+		{
+			UtilityCommands.ShowScreenCommand.Execute(Screens.DatabaseUpdate, null);
+		}
 
 		#endregion
 	}

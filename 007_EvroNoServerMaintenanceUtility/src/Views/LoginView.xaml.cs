@@ -17,6 +17,7 @@ namespace EvroNo.Server.Maintenance.Utility.Views
 
 		void LoginPasswordPasswordChanged(object sender, RoutedEventArgs e)
 		{
+			((LoginViewModel)this.DataContext).LoginPassword = this.LoginPassword.Password;
 		}
 	}
 }

@@ -1,4 +1,6 @@
 using System.ComponentModel;
+using System.Windows.Input;
+using EvroNo.Server.Maintenance.Utility.Commands;
 using EvroNo.Server.Maintenance.Utility.Interfaces;
 using EvroNo.Server.Maintenance.Utility.ViewModels;
 
@@ -19,6 +21,23 @@ namespace EvroNo.Server.Maintenance.Utility.Windows
             // Closing is cancelled unless the view model's WindowResult is true; DataContext must
             // be a WindowViewModel, otherwise this cast throws.
             e.Cancel = !((WindowViewModel)DataContext).WindowResult;
+        }
+
+        /// <summary>
+        /// The window's routed commands (UtilityCommands) are handled by the view model.
+        /// </summary>
+        private void CommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            bool handled;
+            e.CanExecute = ((ICommandSink)DataContext).CanExecuteCommand(e.Command, e.Parameter, out handled);
+            e.Handled = handled;
+        }
+
+        private void CommandExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            bool handled;
+            ((ICommandSink)DataContext).ExecuteCommand(e.Command, e.Parameter, out handled);
+            e.Handled = handled;
         }
 
         #region IWindow Members

@@ -18,7 +18,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="cabinet">Cabinet DTO.</param>
         /// <returns>Cabinet information model.</returns>
-        public static Models.Cabinet FromDto(Dto.CabinetDto cabinet)
+        public static Models.Cabinet FromDto(this Dto.CabinetDto cabinet)
         {
             if (cabinet == null)
                 return null;
@@ -45,7 +45,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="cabinet">Cabinet information model.</param>
         /// <returns>Cabinet DTO.</returns>
-        public static Dto.CabinetDto ToDto(Models.Cabinet cabinet)
+        public static Dto.CabinetDto ToDto(this Models.Cabinet cabinet)
         {
             if (cabinet == null)
                 return null;
@@ -72,7 +72,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="statistic">Cabinet statistic DTO.</param>
         /// <returns>Cabinet statistic information model.</returns>
-        public static Models.CabinetStatistic FromDto(Dto.CabinetStatisticDto statistic)
+        public static Models.CabinetStatistic FromDto(this Dto.CabinetStatisticDto statistic)
         {
             if (statistic == null)
                 return null;
@@ -98,7 +98,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="statistic">Cabinet statistic information model.</param>
         /// <returns>Cabinet statistic DTO.</returns>
-        public static Dto.CabinetStatisticDto ToDto(Models.CabinetStatistic statistic)
+        public static Dto.CabinetStatisticDto ToDto(this Models.CabinetStatistic statistic)
         {
             if (statistic == null)
                 return null;
@@ -123,7 +123,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="document">Document DTO.</param>
         /// <returns>Document information model.</returns>
-        public static Models.Document FromDto(Dto.DocumentDto document)
+        public static Models.Document FromDto(this Dto.DocumentDto document)
         {
             if (document == null)
                 return null;
@@ -152,7 +152,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="document">Document information model.</param>
         /// <returns>Document DTO.</returns>
-        public static Dto.DocumentDto ToDto(Models.Document document)
+        public static Dto.DocumentDto ToDto(this Models.Document document)
         {
             if (document == null)
                 return null;
@@ -183,7 +183,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="info">DocumentInformation DTO.</param>
         /// <returns>Document information model.</returns>
-        public static Models.DocumentInformation FromDto(Dto.DocumentInformationDto info)
+        public static Models.DocumentInformation FromDto(this Dto.DocumentInformationDto info)
         {
             if (info == null)
                 return null;
@@ -211,7 +211,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="info">Document information model.</param>
         /// <returns>DocumentInformation DTO.</returns>
-        public static Dto.DocumentInformationDto ToDto(Models.DocumentInformation info)
+        public static Dto.DocumentInformationDto ToDto(this Models.DocumentInformation info)
         {
             if (info == null)
                 return null;
@@ -241,7 +241,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="metadata">DocumentMetadata DTO.</param>
         /// <returns>Document metadata information model.</returns>
-        public static Models.DocumentMetadata FromDto(Dto.DocumentMetadataDto metadata)
+        public static Models.DocumentMetadata FromDto(this Dto.DocumentMetadataDto metadata)
         {
             if (metadata == null)
                 return null;
@@ -264,7 +264,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="metadata">Document metadata information model.</param>
         /// <returns>DocumentMetadata DTO.</returns>
-        public static Dto.DocumentMetadataDto ToDto(Models.DocumentMetadata metadata)
+        public static Dto.DocumentMetadataDto ToDto(this Models.DocumentMetadata metadata)
         {
             if (metadata == null)
                 return null;
@@ -289,7 +289,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="permission">DocumentPermission DTO.</param>
         /// <returns>Document permission information model.</returns>
-        public static Models.DocumentPermission FromDto(Dto.DocumentPermissionDto permission)
+        public static Models.DocumentPermission FromDto(this Dto.DocumentPermissionDto permission)
         {
             if (permission == null)
                 return null;
@@ -310,7 +310,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="permission">Document permission information model.</param>
         /// <returns>DocumentPermission DTO.</returns>
-        public static Dto.DocumentPermissionDto ToDto(Models.DocumentPermission permission)
+        public static Dto.DocumentPermissionDto ToDto(this Models.DocumentPermission permission)
         {
             if (permission == null)
                 return null;
@@ -333,7 +333,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="group">Group DTO.</param>
         /// <returns>Group information model.</returns>
-        public static Models.Group FromDto(Dto.GroupDto group)
+        public static Models.Group FromDto(this Dto.GroupDto group)
         {
             if (group == null)
                 return null;
@@ -350,7 +350,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="group">Group information model.</param>
         /// <returns>Group DTO.</returns>
-        public static Dto.GroupDto ToDto(Models.Group group)
+        public static Dto.GroupDto ToDto(this Models.Group group)
         {
             if (group == null)
                 return null;
@@ -369,7 +369,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="field">MetadataField DTO.</param>
         /// <returns>Metadata field information model.</returns>
-        public static Models.MetadataField FromDto(Dto.MetadataFieldDto field)
+        public static Models.MetadataField FromDto(this Dto.MetadataFieldDto field)
         {
             if (field == null)
                 return null;
@@ -400,7 +400,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="field">Metadata field information model.</param>
         /// <returns>MetadataField DTO.</returns>
-        public static Dto.MetadataFieldDto ToDto(Models.MetadataField field)
+        public static Dto.MetadataFieldDto ToDto(this Models.MetadataField field)
         {
             if (field == null)
                 return null;
@@ -431,7 +431,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="choice">MetadataFieldChoice DTO.</param>
         /// <returns>Metadata field choice information model.</returns>
-        public static Models.MetadataFieldChoice FromDto(Dto.MetadataFieldChoiceDto choice)
+        public static Models.MetadataFieldChoice FromDto(this Dto.MetadataFieldChoiceDto choice)
         {
             if (choice == null)
                 return null;
@@ -449,7 +449,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="choice">Metadata field choice information model.</param>
         /// <returns>MetadataFieldChoice DTO.</returns>
-        public static Dto.MetadataFieldChoiceDto ToDto(Models.MetadataFieldChoice choice)
+        public static Dto.MetadataFieldChoiceDto ToDto(this Models.MetadataFieldChoice choice)
         {
             if (choice == null)
                 return null;
@@ -469,7 +469,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="config">ServerConfiguration DTO.</param>
         /// <returns>Server configuration information model.</returns>
-        public static Models.ServerConfiguration FromDto(Dto.ServerConfigurationDto config)
+        public static Models.ServerConfiguration FromDto(this Dto.ServerConfigurationDto config)
         {
             if (config == null)
                 return null;
@@ -491,7 +491,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="config">Server configuration information model.</param>
         /// <returns>ServerConfiguration DTO.</returns>
-        public static Dto.ServerConfigurationDto ToDto(Models.ServerConfiguration config)
+        public static Dto.ServerConfigurationDto ToDto(this Models.ServerConfiguration config)
         {
             if (config == null)
                 return null;
@@ -514,7 +514,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="session">Session DTO.</param>
         /// <returns>Session information model.</returns>
-        public static Models.Session FromDto(Dto.SessionDto session)
+        public static Models.Session FromDto(this Dto.SessionDto session)
         {
             if (session == null)
                 return null;
@@ -535,7 +535,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="session">Session information model.</param>
         /// <returns>Session DTO.</returns>
-        public static Dto.SessionDto ToDto(Models.Session session)
+        public static Dto.SessionDto ToDto(this Models.Session session)
         {
             if (session == null)
                 return null;
@@ -558,7 +558,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="user">User DTO.</param>
         /// <returns>User information model.</returns>
-        public static Models.User FromDto(Dto.UserDto user)
+        public static Models.User FromDto(this Dto.UserDto user)
         {
             if (user == null)
                 return null;
@@ -587,7 +587,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="user">User information model.</param>
         /// <returns>User DTO.</returns>
-        public static Dto.UserDto ToDto(Models.User user)
+        public static Dto.UserDto ToDto(this Models.User user)
         {
             if (user == null)
                 return null;
@@ -616,7 +616,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="result">SearchResult DTO.</param>
         /// <returns>Search result information model.</returns>
-        public static Models.SearchResult FromDto(Dto.SearchResultDto result)
+        public static Models.SearchResult FromDto(this Dto.SearchResultDto result)
         {
             if (result == null)
                 return null;
@@ -637,7 +637,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="result">Search result information model.</param>
         /// <returns>SearchResult DTO.</returns>
-        public static Dto.SearchResultDto ToDto(Models.SearchResult result)
+        public static Dto.SearchResultDto ToDto(this Models.SearchResult result)
         {
             if (result == null)
                 return null;
@@ -658,7 +658,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="row">SearchResultRow DTO.</param>
         /// <returns>Search result row information model.</returns>
-        public static Models.SearchResultRow FromDto(Dto.SearchResultRowDto row)
+        public static Models.SearchResultRow FromDto(this Dto.SearchResultRowDto row)
         {
             if (row == null)
                 return null;
@@ -674,7 +674,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="result">Search result row information model.</param>
         /// <returns>SearchResultRow DTO.</returns>
-        public static Dto.SearchResultRowDto ToDto(Models.SearchResultRow result)
+        public static Dto.SearchResultRowDto ToDto(this Models.SearchResultRow result)
         {
             if (result == null)
                 return null;
@@ -692,7 +692,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="version">Version DTO.</param>
         /// <returns>Version information model.</returns>
-        public static Models.Version FromDto(Dto.VersionDto version)
+        public static Models.Version FromDto(this Dto.VersionDto version)
         {
 			if (version == null)
 				return null;
@@ -719,7 +719,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="version">Version information model.</param>
         /// <returns>Version DTO.</returns>
-        public static Dto.VersionDto ToDto(Models.Version version)
+        public static Dto.VersionDto ToDto(this Models.Version version)
         {
 			if (version == null)
 				return null;
@@ -745,7 +745,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="permission">Permission DTO.</param>
         /// <returns>Permission information model.</returns>
-        public static Models.Permission FromDto(Dto.PermissionDto permission)
+        public static Models.Permission FromDto(this Dto.PermissionDto permission)
         {
 			if (permission == null)
 				return null;
@@ -763,7 +763,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="permission">Permission information model.</param>
         /// <returns>Permission DTO.</returns>
-        public static Dto.PermissionDto ToDto(Models.Permission permission)
+        public static Dto.PermissionDto ToDto(this Models.Permission permission)
         {
 			if (permission == null)
 				return null;
@@ -783,7 +783,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="task">Task DTO.</param>
         /// <returns>Task information model.</returns>
-        public static Models.Task FromDto(Dto.TaskDto task)
+        public static Models.Task FromDto(this Dto.TaskDto task)
         {
 			if (task == null)
 				return null;
@@ -813,7 +813,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="task">Task information model.</param>
         /// <returns>Task DTO.</returns>
-        public static Dto.TaskDto ToDto(Models.Task task)
+        public static Dto.TaskDto ToDto(this Models.Task task)
         {
 			if (task == null)
 				return null;
@@ -843,7 +843,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="pollResult">PollResult DTO.</param>
         /// <returns>PollResult information model.</returns>
-        public static Models.PollResult FromDto(Dto.PollResultDto pollResult)
+        public static Models.PollResult FromDto(this Dto.PollResultDto pollResult)
         {
             if (pollResult == null)
                 return null;
@@ -860,7 +860,7 @@ namespace EvroNo.Service
         /// </summary>
         /// <param name="pollResult">Poll result information model.</param>
         /// <returns>PollResult DTO.</returns>
-        public static Dto.PollResultDto ToDto(Models.PollResult pollResult)
+        public static Dto.PollResultDto ToDto(this Models.PollResult pollResult)
         {
             if (pollResult == null)
                 return null;

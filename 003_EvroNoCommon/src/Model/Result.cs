@@ -1,4 +1,4 @@
-namespace EvroNo.Common
+namespace EvroNo.Common.Model
 {
     /// <summary>
     /// The outcome of an API call: success, or failure with a message.

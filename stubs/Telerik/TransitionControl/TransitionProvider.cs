@@ -1,0 +1,11 @@
+// Stand-in for the Telerik WPF controls: TransitionProvider, the base of the effects that animate
+// a change of content (the client's MainViewModel.Transition holds one, or null for none).
+namespace Telerik.Windows.Controls.TransitionControl
+{
+    /// <summary>
+    /// An effect shown when a transition control's content changes.
+    /// </summary>
+    public abstract class TransitionProvider
+    {
+    }
+}
