@@ -13,7 +13,6 @@ using EvroNo.Client.Helpers;
 using EvroNo.Client.Interfaces;
 using EvroNo.Client.Modules;
 using EvroNo.Client.Resources;
-using EvroNo.Client.Resources.UserControls;
 using EvroNo.Client.ViewModels;
 using EvroNo.Client.Windows;
 using EvroNo.Common;
@@ -130,9 +129,9 @@ namespace EvroNo.Client
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None)
                                         {
-                                            MaxReceivedMessageSize = Constants.MaximumBufferSize,
-                                            MaxBufferSize = Constants.MaximumBufferSize,
-                                            ReaderQuotas = { MaxArrayLength = Constants.MaximumBufferSize }
+                                            MaxReceivedMessageSize = EvroNo.Common.Constants.MaximumBufferSize,
+                                            MaxBufferSize = EvroNo.Common.Constants.MaximumBufferSize,
+                                            ReaderQuotas = { MaxArrayLength = EvroNo.Common.Constants.MaximumBufferSize }
                                         };
 
             string server = Common.Helper.GetServerFromAddress(serverAddress);

@@ -119,7 +119,7 @@ namespace EvroNo.Client.Commands
                 Type outlookAppType = Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046"));
                 dynamic outlookApp = Activator.CreateInstance(outlookAppType);
 
-                dynamic outlookMailItem = outlookApp.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
+                dynamic outlookMailItem = outlookApp.CreateItem(0 /* olMailItem */);
                 // With no mail item, nothing is shown and the collected files are left as they
                 // are.
                 if (outlookMailItem == null)

@@ -125,7 +125,7 @@ namespace EvroNo.Client.General
                 var metadataFields = ApiHelper.MakeCall("Get Tags", () => api.GetAllMetadataFields(SessionId));
 
                 // Load the choice items for dropdown fields
-                foreach (var metadataField in metadataFields.Where(mf => mf.FieldTypeEnum == MetadataFieldTypes.DropDown))
+                foreach (var metadataField in metadataFields.Where(mf => mf.FieldTypeEnum == MetadataFieldTypes.String))
                 {
                     // The id is copied into a local so that each lambda captures its own field id
                     // rather than the shared loop variable.

@@ -4,6 +4,8 @@ using EvroNo.Common;
 
 namespace EvroNo.Client.Helpers
 {
+    using Constants = EvroNo.Common.Constants;
+
     public class SearchQueryHelper
     {
         /// <summary>

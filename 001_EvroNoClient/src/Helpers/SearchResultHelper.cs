@@ -11,6 +11,8 @@ using EvroNo.Common.Model;
 
 namespace EvroNo.Client.Helpers
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Builds one row class per column layout, so the grid can bind to tag columns that exist only
     /// at runtime.

@@ -7,6 +7,8 @@ using EvroNo.Common;
 
 namespace EvroNo.Client.Services
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Watches one folder and pushes a FileEvent onto the queue for every create, change or rename
     /// that survives the IgnoreEvent filter.

@@ -5,6 +5,8 @@ using EvroNo.Common;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     public class AboutViewModel : WindowViewModel
     {
         private readonly Common.Interfaces.IApi _apiService;

@@ -15,6 +15,8 @@ using EvroNo.Client.Windows;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Adds one document, or walks a batch of entries in "location/folder" form taken from the
     /// local batch list.

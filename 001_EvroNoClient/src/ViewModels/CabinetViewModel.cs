@@ -11,6 +11,8 @@ using ConditionOperatorType = EvroNo.Common.Model.ConditionOperators;
 
 namespace EvroNo.Client.ViewModels
 {
+	using Constants = EvroNo.Common.Constants;
+
 	/// <summary>
 	/// Edit page for one cabinet; most properties write straight through to the wrapped Cabinet
 	/// model.
@@ -132,14 +134,14 @@ namespace EvroNo.Client.ViewModels
 				// "=".
 				switch (value)
 				{
-					case "<>": _cabinet.ConditionOperatorEnum = ConditionOperatorType.NotEquals; break;
+					case "<>": _cabinet.ConditionOperatorEnum = ConditionOperatorType.NotEqual; break;
 					case ">": _cabinet.ConditionOperatorEnum = ConditionOperatorType.GreaterThan; break;
-					case ">=": _cabinet.ConditionOperatorEnum = ConditionOperatorType.GreaterThanEqual; break;
+					case ">=": _cabinet.ConditionOperatorEnum = ConditionOperatorType.GreaterThanOrEqual; break;
 					case "<": _cabinet.ConditionOperatorEnum = ConditionOperatorType.LessThan; break;
-					case "<=": _cabinet.ConditionOperatorEnum = ConditionOperatorType.LessThanEqual; break;
+					case "<=": _cabinet.ConditionOperatorEnum = ConditionOperatorType.LessThanOrEqual; break;
 					case "Contains": _cabinet.ConditionOperatorEnum = ConditionOperatorType.Contains; break;
 					case "In": _cabinet.ConditionOperatorEnum = ConditionOperatorType.In; break;
-					default: _cabinet.ConditionOperatorEnum = ConditionOperatorType.Equals; break;
+					default: _cabinet.ConditionOperatorEnum = ConditionOperatorType.Equal; break;
 				}
 
 				OnPropertyChanged("ConditionOperator");
@@ -213,11 +215,11 @@ namespace EvroNo.Client.ViewModels
 		{
 			switch (conditionOperatorEnum)
 			{
-				case ConditionOperatorType.NotEquals: return "<>";
+				case ConditionOperatorType.NotEqual: return "<>";
 				case ConditionOperatorType.GreaterThan: return ">";
-				case ConditionOperatorType.GreaterThanEqual: return ">=";
+				case ConditionOperatorType.GreaterThanOrEqual: return ">=";
 				case ConditionOperatorType.LessThan: return "<";
-				case ConditionOperatorType.LessThanEqual: return "<=";
+				case ConditionOperatorType.LessThanOrEqual: return "<=";
 				case ConditionOperatorType.Contains: return "Contains";
 				case ConditionOperatorType.In: return "In";
 				default: return "=";
@@ -253,7 +255,7 @@ namespace EvroNo.Client.ViewModels
 				OnShowLastPage();
 			}
 			else
-				_windowService.ShowMessage(result.Message, "Save Cabinet", GenericMessageBoxButton.OK, GenericMessageBoxIcon.Exclamation);
+				_windowService.ShowMessage(result.Message, "Save Cabinet", GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Warning);
 
 			return result.WasSuccessful;
 		}

@@ -83,7 +83,7 @@ namespace EvroNo.Client.ViewModels
 			GenericMessageBoxResult deleteCabinetResult = _windowService.ShowMessage(string.Format("Are you sure you wish to delete the cabinet '{0}'?", cabinetViewModel.CabinetName),
 				"Delete Cabinet",
 				GenericMessageBoxButton.YesNo,
-				GenericMessageBoxIcon.None);
+				GenericMessageBoxIcon.Information);
 
 			// Only an explicit No cancels; any other result goes on to delete.
 			if (deleteCabinetResult == GenericMessageBoxResult.No)
@@ -98,7 +98,7 @@ namespace EvroNo.Client.ViewModels
 				_applicationData.RefreshDataSets(DataSets.Cabinets, _apiService);
 			}
 			else
-				_windowService.ShowMessage(result.Message, "Delete Cabinet", GenericMessageBoxButton.OK, GenericMessageBoxIcon.Error);
+				_windowService.ShowMessage(result.Message, "Delete Cabinet", GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
 		}
 
 		private void RebuildIndex()

@@ -9,12 +9,13 @@ using EvroNo.Common.Interfaces;
 using EvroNo.Common.Model;
 
 using EvroNo.Client.Helpers;
-using EvroNo.Client.Comparers;
 using EvroNo.Client.Commands;
 using EvroNo.Client.Interfaces;
 
 namespace EvroNo.Client.ViewModels
 {
+	using Constants = EvroNo.Common.Constants;
+
 	/// <summary>
 	/// Lets the user move document columns between the available and displayed lists and reorder
 	/// the displayed ones; the order is saved on the user.

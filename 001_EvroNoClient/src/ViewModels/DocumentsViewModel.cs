@@ -30,6 +30,8 @@ namespace EvroNo.Client.ViewModels
     private static string _resultsDescription;
     private static string _selectedLocalPreviewPath;
     private static bool _previewEnabled;
+    private static System.Collections.ObjectModel.ObservableCollection<SearchResultRowBase> _searchResults;
+    private System.Collections.ObjectModel.ObservableCollection<object> _selectedSearchResults;
     private readonly IApplicationData _applicationData;
     private readonly BackgroundWorker _worker;
     private readonly IWindowService _windowService;
@@ -561,23 +563,23 @@ namespace EvroNo.Client.ViewModels
         if ((column.Name == "SizeOnDisk") || (column.Name == "Size"))
         {
           column.DataFormatString = "{0:N0}";
-          column.Alignment = Alignment.right;
+          column.Alignment = Alignment.Right;
         }
         else
         {
           var metadataField = _applicationData.MetadataFields.FirstOrDefault(mf => mf.MetadataFieldName == column.Name);
           if (metadataField != null)
           {
-            if (metadataField.FieldTypeEnum == MetadataFieldTypes.Number)
+            if (metadataField.FieldTypeEnum == MetadataFieldTypes.Integer)
             {
               column.DataFormatString = "{0:N0}";
-              column.Alignment = Alignment.right;
+              column.Alignment = Alignment.Right;
             }
-            else if (metadataField.FieldTypeEnum == MetadataFieldTypes.Decimal)
+            else if (metadataField.FieldTypeEnum == MetadataFieldTypes.Float)
             {
               // Builds a format string from the decimal places. A value of 2 gives "{0:N2}".
               column.DataFormatString = string.Format("{{0:N{0}}}", metadataField.DecimalPlaces);
-              column.Alignment = Alignment.right;
+              column.Alignment = Alignment.Right;
             }
           }
         }

@@ -76,12 +76,12 @@ namespace EvroNo.Client.ViewModels
             {
                 // Group data sets are refreshed before leaving the page so that other screens see
                 // the saved group.
-                _applicationData.RefreshDataSets(Common.DataSets.GroupsToo, _apiService);
+                _applicationData.RefreshDataSets(Common.DataSets.Groups, _apiService);
                 OnShowLastPage();
             }
             else
             {
-                _windowService.ShowMessage(result.Message, "Save Group", GenericMessageBoxButton.OK,
+                _windowService.ShowMessage(result.Message, "Save Group", GenericMessageBoxButton.Ok,
                                             GenericMessageBoxIcon.Error);
             }
 

@@ -77,7 +77,7 @@ namespace EvroNo.Client.ViewModels
                 // The local list and the shared group data sets are updated only after the server
                 // reports success.
                 Items.Remove(SelectedItem);
-                _applicationData.RefreshDataSets(Common.DataSets.GroupsToo, _apiService);
+                _applicationData.RefreshDataSets(Common.DataSets.Groups, _apiService);
             }
         }
         #endregion

@@ -45,6 +45,7 @@ namespace EvroNo.Client.ViewModels
             Items = new ObservableCollection<PageViewModel>();
         }
 
+        private ObservableCollection<PageViewModel> _items;
         public ObservableCollection<PageViewModel> Items { get { return _items;} 
             set { UpdateProperty(ref _items, value, "Items"); } }
 

@@ -7,6 +7,8 @@ using EvroNo.Client.Interfaces;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     public class LoginViewModel : WindowViewModel
     {
         #region Fields
@@ -39,7 +41,7 @@ namespace EvroNo.Client.ViewModels
             if(App.RestartRequired)
             {
                 windowService.ShowMessage("Lost connection with the EvroNo server.  Please log on again.",
-                    "Error", GenericMessageBoxButton.OK, GenericMessageBoxIcon.Error);
+                    "Error", GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
                 App.RestartRequired = false;
             }
         }
@@ -110,11 +112,11 @@ namespace EvroNo.Client.ViewModels
                 result.Message == ErrorMessages.InvalidUserIdAndPassword ||
                 result.Message == ErrorMessages.MaximumConcurrentUsersReached)
             {
-                _windowservice.ShowMessage(result.Message, Title, GenericMessageBoxButton.OK,GenericMessageBoxIcon.Error);
+                _windowservice.ShowMessage(result.Message, Title, GenericMessageBoxButton.Ok,GenericMessageBoxIcon.Error);
             }
             else
             {
-                _windowservice.ShowMessage(ErrorMessages.ConnectionFailed, Title, GenericMessageBoxButton.OK, GenericMessageBoxIcon.Error);
+                _windowservice.ShowMessage(ErrorMessages.ConnectionFailed, Title, GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
             }
             // After the third failed attempt the window closes with false.
             if (++_attempts == 3)

@@ -20,6 +20,8 @@ using EvroNo.Client.Windows;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Main window view model: owns page navigation, window state and layout, and a background loop
     /// that polls the server and drains working-folder file events.

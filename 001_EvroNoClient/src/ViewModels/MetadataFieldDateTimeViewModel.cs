@@ -3,6 +3,8 @@ using EvroNo.Common;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Settings editor for a date and time metadata field; the range check applies only when a
     /// default is enabled.

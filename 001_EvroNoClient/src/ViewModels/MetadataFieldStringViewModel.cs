@@ -7,6 +7,8 @@ using EvroNo.Common;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Settings editor for a text metadata field, validating the default value against length,
     /// choice and single-value rules.

@@ -10,6 +10,8 @@ using EvroNo.Common.Model;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     public partial class MetadataFieldViewModel : EditPageViewModel
     {
         #region Fields
@@ -18,6 +20,7 @@ namespace EvroNo.Client.ViewModels
         private readonly IWindowService _windowService;
         private readonly IApplicationData _applicationData;
         private readonly MetadataField _metadataField;
+        private readonly ObservableCollection<ViewModel> _fieldTypes;
         private ViewModel _selectedFieldType;
         private bool _canChangeFieldType;
         #endregion
@@ -346,7 +349,7 @@ namespace EvroNo.Client.ViewModels
             {
                 // The shared tag list is reloaded so other screens see the change before going
                 // back to the previous page.
-                _applicationData.RefreshDataSets(DataSets.MetadataField, _apiService);
+                _applicationData.RefreshDataSets(DataSets.MetadataFields, _apiService);
                 OnShowLastPage();
             }
             else

@@ -73,7 +73,7 @@ namespace EvroNo.Client.ViewModels
             var field = (MetadataFieldViewModel)SelectedItem;
 
             GenericMessageBoxResult result = _windowService.ShowMessage(string.Format("Are you sure you wish to delete the tag '{0}'?", field.MetadataFieldName),
-                                                "Delete Tag", GenericMessageBoxButton.OkCancel, GenericMessageBoxIcon.Question);
+                                                "Delete Tag", GenericMessageBoxButton.OkCancel, GenericMessageBoxIcon.Information);
 
             // Only Cancel stops; any other answer goes on to delete.
             if (result == GenericMessageBoxResult.Cancel)
@@ -86,7 +86,7 @@ namespace EvroNo.Client.ViewModels
             if (wasSuccessful)
             {
                 Items.Remove(SelectedItem);
-                _applicationData.RefreshDataSets(DataSets.MetadataField, _apiService);
+                _applicationData.RefreshDataSets(DataSets.MetadataFields, _apiService);
             }
         }
         #endregion

@@ -6,6 +6,8 @@ using EvroNo.Client.Commands;
 using EvroNo.Common;
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Trial reminder window that keeps Continue disabled for a three second countdown and offers a
     /// purchase link.

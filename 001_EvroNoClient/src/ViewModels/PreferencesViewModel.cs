@@ -17,6 +17,7 @@ namespace EvroNo.Client.ViewModels
         /// Set only by Refresh; the properties throw until it has run.
         /// </summary>
         private User _user;
+        private readonly ObservableCollection<string> _printers;
         #endregion
 
         public PreferencesViewModel(IApplicationData applicationData, IApi apiService)

@@ -3,6 +3,8 @@ using System;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     public class TagEditorDateTimeViewModel : TagEditorViewModel
     {
         private DateTime? _value;

@@ -106,16 +106,16 @@ namespace EvroNo.Client.ViewModels
             
             _task = result.ReturnValue;
             RefreshInterface();
-            if(_task.OutcomeEnum == TaskOutcomes.Pending)
+            if(_task.OutcomeEnum == TaskOutcomes.NotStarted || _task.OutcomeEnum == TaskOutcomes.InProgress)
             {
                 return;
             }
             
             // Any outcome other than pending closes the dialog; only a failure shows the server's
             // description first.
-            if(_task.OutcomeEnum == TaskOutcomes.Failed)
+            if(_task.OutcomeEnum == TaskOutcomes.Error)
             {
-                _windowService.ShowMessage(_task.OutcomeDescription, "Task Error", GenericMessageBoxButton.OK, GenericMessageBoxIcon.Error);
+                _windowService.ShowMessage(_task.OutcomeDescription, "Task Error", GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
             }
             CloseDialog();
         }

@@ -12,6 +12,8 @@ using EvroNo.Common.Model;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Dialog that uploads or downloads documents one block at a time on a background worker, with
     /// cancellation between blocks.
@@ -280,7 +282,7 @@ namespace EvroNo.Client.ViewModels
                     // Only allow editing if Edit permissions exist
                     var flags = Helper.GetDocumentFlags(_applicationData.User.UserId, _applicationData.User.Groups, documentInformation.Document, documentInformation.Permissions);
                     // Documents the user cannot edit are saved read-only.
-                    if((flags & DocumentFlags.Edit) != DocumentFlags.Edit)
+                    if((flags & DocumentFlags.Write) != DocumentFlags.Write)
                     {
                         _fileManager.SetReadOnly(filename, true);
                     }
@@ -291,7 +293,7 @@ namespace EvroNo.Client.ViewModels
                 _windowService.ShowMessage(
                     string.Format("An error occurred whilst attempting to download a document from the {0} server:" + "\n\n" + "{1}", Constants.ProductName, ex.Message),
                     string.Format("{0} Download Failed", Constants.ProductName),
-                    GenericMessageBoxButton.OK,
+                    GenericMessageBoxButton.Ok,
                     GenericMessageBoxIcon.Error);
 
                 // Rethrowing makes the worker report the error, so the completion handler reports
@@ -413,7 +415,7 @@ namespace EvroNo.Client.ViewModels
                 _windowService.ShowMessage(
                     string.Format("An error occurred whilst attempting to upload '{0}' to the {1} server:" + "\n\n" + "{2}", filename, Constants.ProductName, ex.Message),
                     string.Format("{0} Upload Failed", Constants.ProductName),
-                    GenericMessageBoxButton.OK,
+                    GenericMessageBoxButton.Ok,
                     GenericMessageBoxIcon.Error);
 
                 throw;

@@ -152,7 +152,7 @@ namespace EvroNo.Client.ViewModels
             }
 
             if (!response.WasSuccessful)
-                _windowService.ShowMessage(response.Message, "Save Tag", GenericMessageBoxButton.OK, GenericMessageBoxIcon.Warning);
+                _windowService.ShowMessage(response.Message, "Save Tag", GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Warning);
 
             return response.WasSuccessful;
         }

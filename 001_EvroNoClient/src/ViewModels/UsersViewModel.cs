@@ -63,7 +63,7 @@ namespace EvroNo.Client.ViewModels
                 string.Format("Are you sure you wish to delete the user '{0} {1}'?", user.FirstNames, user.LastName),
                 "Delete User",
                 GenericMessageBoxButton.YesNo,
-                GenericMessageBoxIcon.Question);
+                GenericMessageBoxIcon.Information);
             if (messageBoxResult == GenericMessageBoxResult.No)
                 return;
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Linq;
@@ -73,7 +74,7 @@ namespace EvroNo.Client.ViewModels
 
         #region UpdateProperty
 
-        protected Boolean UpdateProperty<T>(ref T oldValue, T newValue, String propertyName)
+        protected Boolean UpdateProperty<T>(ref T oldValue, T newValue, [CallerMemberName] String propertyName = null)
         {
             // Object.Equals copes with null on either side. An unchanged value raises no event,
             // leaves ChangesMade untouched and returns false.

@@ -10,6 +10,8 @@ using UserControl = System.Windows.Controls.UserControl;
 
 namespace EvroNo.Client.Views
 {
+    using Constants = EvroNo.Common.Constants;
+
     /// <summary>
     /// Interaction logic for AddDocumentView.xaml
     /// </summary>

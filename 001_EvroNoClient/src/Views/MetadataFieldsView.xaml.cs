@@ -1,0 +1,10 @@
+namespace EvroNo.Client.Views
+{
+    public partial class MetadataFieldsView
+    {
+        public MetadataFieldsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
