@@ -41,6 +41,16 @@ start)
         sleep 1
     done
     tail -n +"$((lines + 1))" "$log" 2>/dev/null | grep "Server has been started\|Server Exception" || { echo "The server did not start in time; see $log" >&2; exit 1; }
+    if ! tail -n +"$((lines + 1))" "$log" | grep -q "Server has been started"; then
+        # After a start exception the service stops itself (OnStop), but mono-service, unlike the
+        # Windows service control manager, keeps running: end it, which removes the lock file.
+        for _ in $(seq 1 30); do
+            tail -n +"$((lines + 1))" "$log" | grep -q "Server has been stopped" && break
+            sleep 1
+        done
+        "$0" stop > /dev/null
+        exit 1
+    fi
     ;;
 stop)
     kill "$(cat "$lock")"
