@@ -29,6 +29,9 @@ start)
     cp -r "$bin/Database/scripts" "$product/Database/"
     if [ ! -f "$product/Database/$file" ]; then
         sqlite3 "$product/Database/$file" < "$product/Database/scripts/$database/UpdateDatabase000014.sql"
+        # The script's sample document, as a blank placeholder where the Samples cabinet keeps it.
+        mkdir -p "$product/cabinets/Samples/documents"
+        : > "$product/cabinets/Samples/documents/Welcome.txt"
         sqlite3 "$product/Database/$file" "INSERT INTO DatabaseUpdate VALUES ('$(cat /proc/sys/kernel/random/uuid)', '$(date '+%Y-%m-%d %H:%M:%S').0000000', 14, '00000000-0000-0000-0000-000000000000', 1, 'Success');"
     fi
 
