@@ -312,31 +312,32 @@ namespace EvroNo.Common
             return GetStringFromColumns(columns);
         }
 
+        private static readonly Dictionary<string, string> ColumnHeadings = new Dictionary<string, string>
+            {
+                { Constants.ColumnNameFileTypeImage, Constants.ColumnHeadingFileTypeImage },
+                { Constants.ColumnNameDocumentId, Constants.ColumnHeadingDocumentId },
+                { "DocumentId", Constants.ColumnHeadingDocumentId },
+                { Constants.ColumnNameTitle, Constants.ColumnHeadingTitle },
+                { Constants.ColumnNameCabinetName, Constants.ColumnHeadingCabinetName },
+                { Constants.ColumnNameCabinetSubPath, Constants.ColumnHeadingCabinetSubPath },
+                { Constants.ColumnNameSize, Constants.ColumnHeadingSize },
+                { Constants.ColumnNameSizeOnDisk, Constants.ColumnHeadingSizeOnDisk },
+                { Constants.ColumnNameDateAccessed, Constants.ColumnHeadingDateAccessed },
+                { Constants.ColumnNameDateCreated, Constants.ColumnHeadingDateCreated },
+                { Constants.ColumnNameDateModified, Constants.ColumnHeadingDateModified },
+                { Constants.ColumnNameDateUploaded, Constants.ColumnHeadingDateUploaded },
+                { Constants.ColumnNameOwnerName, Constants.ColumnHeadingOwnerName },
+                { Constants.ColumnNameOriginalFilename, Constants.ColumnHeadingOriginalFilename },
+                { Constants.ColumnNameServerFilename, Constants.ColumnHeadingServerFilename }
+            };
+
         private static GridColumn CreateColumn(string name)
         {
-            var headings = new Dictionary<string, string>
-                               {
-                                   { Constants.ColumnNameFileTypeImage, Constants.ColumnHeadingFileTypeImage },
-                                   { Constants.ColumnNameDocumentId, Constants.ColumnHeadingDocumentId },
-                                   { "DocumentId", Constants.ColumnHeadingDocumentId },
-                                   { Constants.ColumnNameTitle, Constants.ColumnHeadingTitle },
-                                   { Constants.ColumnNameCabinetName, Constants.ColumnHeadingCabinetName },
-                                   { Constants.ColumnNameCabinetSubPath, Constants.ColumnHeadingCabinetSubPath },
-                                   { Constants.ColumnNameSize, Constants.ColumnHeadingSize },
-                                   { Constants.ColumnNameSizeOnDisk, Constants.ColumnHeadingSizeOnDisk },
-                                   { Constants.ColumnNameDateAccessed, Constants.ColumnHeadingDateAccessed },
-                                   { Constants.ColumnNameDateCreated, Constants.ColumnHeadingDateCreated },
-                                   { Constants.ColumnNameDateModified, Constants.ColumnHeadingDateModified },
-                                   { Constants.ColumnNameDateUploaded, Constants.ColumnHeadingDateUploaded },
-                                   { Constants.ColumnNameOwnerName, Constants.ColumnHeadingOwnerName },
-                                   { Constants.ColumnNameOriginalFilename, Constants.ColumnHeadingOriginalFilename },
-                                   { Constants.ColumnNameServerFilename, Constants.ColumnHeadingServerFilename }
-                               };
             string heading;
             return new GridColumn
                        {
                            Name = name,
-                           HeaderText = headings.TryGetValue(name, out heading) ? heading : name,
+                           HeaderText = ColumnHeadings.TryGetValue(name, out heading) ? heading : name,
                            DataField = RemoveWhitespace(name),
                            Alignment = Alignment.Left,
                            Visible = true,

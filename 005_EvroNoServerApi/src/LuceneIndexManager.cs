@@ -50,7 +50,7 @@ namespace EvroNo.Server.Api {
             IndexWriter writer = null;
             try {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
-                // Passing create=true replaces any index already in the folder. Closing the writer
+                // OpenMode.CREATE replaces any index already in the folder. Closing the writer
                 // commits an empty index, so IndexExists reports true afterwards.
                 writer = new IndexWriter(directory, new IndexWriterConfig(Version.LUCENE_48, _analyzer) { OpenMode = OpenMode.CREATE });
 
@@ -94,7 +94,7 @@ namespace EvroNo.Server.Api {
             IndexWriter writer = null;
             try {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
-                // Passing create=false needs an existing index. If there is none, the constructor
+                // OpenMode.APPEND needs an existing index. If there is none, the constructor
                 // throws and the method returns false.
                 writer = new IndexWriter(directory, new IndexWriterConfig(Version.LUCENE_48, _analyzer) { OpenMode = OpenMode.APPEND });
                 writer.ForceMerge(1);

@@ -35,11 +35,10 @@ namespace EvroNo.Client.Commands
             // Downloads, in a modal window, the copies that are missing or out of date.
             _previewDocumentCommand.Execute(documents);
 
-            var workingFolder = Path.GetFullPath(_localData.WorkingFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var document in documents)
             {
                 var localFile = Path.Combine(_localData.WorkingFolder, document.ServerFilename);
-                if (!Path.GetFullPath(localFile).StartsWith(workingFolder, StringComparison.OrdinalIgnoreCase) || !File.Exists(localFile))
+                if (!PreviewDocumentCommand.IsInsideFolder(_localData.WorkingFolder, localFile) || !File.Exists(localFile))
                     continue;
 
                 _apiService.TouchDocument(_applicationData.SessionId, document.DocumentId);

@@ -108,7 +108,7 @@ namespace EvroNo.Client.Commands
             }
         }
 
-        private static bool IsInsideFolder(string folder, string path)
+        internal static bool IsInsideFolder(string folder, string path)
         {
             try
             {
