@@ -1,5 +1,7 @@
 // Stand-in for the Telerik WPF controls: TransitionProvider, the base of the effects that animate
 // a change of content (the client's MainViewModel.Transition holds one, or null for none).
+using System.Windows;
+
 namespace Telerik.Windows.Controls.TransitionControl
 {
     /// <summary>
@@ -7,5 +9,9 @@ namespace Telerik.Windows.Controls.TransitionControl
     /// </summary>
     public abstract class TransitionProvider
     {
+        /// <summary>
+        /// Plays the effect on the element that shows the new content.
+        /// </summary>
+        internal abstract void Play(UIElement target);
     }
 }
