@@ -95,7 +95,6 @@ namespace Baycastle.Controls
         public void Dispose()
         {
             if (_notifyIcon == null) return;
-            _notifyIcon.Visible = false;
             _notifyIcon.Dispose();
             _notifyIcon = null;
         }
