@@ -946,7 +946,8 @@ namespace EvroNo.Client.Api
       var timeout = Constants.DefaultServerFindTimeout;
       if (ConfigurationManager.AppSettings["FindTimeout"] != null)
       {
-        TimeSpan.TryParse(ConfigurationManager.AppSettings["FindTimeout"], out timeout);
+        if (!TimeSpan.TryParse(ConfigurationManager.AppSettings["FindTimeout"], out timeout))
+          timeout = Constants.DefaultServerFindTimeout;
       }
 
       var discoveryClient = new DiscoveryClient(new UdpDiscoveryEndpoint());
@@ -955,7 +956,9 @@ namespace EvroNo.Client.Api
         Duration = timeout
       };
 
-      var findResponse = discoveryClient.Find(criteria);
+      FindResponse findResponse;
+      using (discoveryClient)
+        findResponse = discoveryClient.Find(criteria);
       
       return findResponse.Endpoints.Select(endpoint => endpoint.Address.Uri.Port == Constants.DefaultPort
                                                          ? endpoint.Address.Uri.Host

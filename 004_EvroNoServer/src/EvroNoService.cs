@@ -17,6 +17,7 @@ namespace EvroNo.Server
     {
         private readonly ILogger _logger;
         private ServiceHost _host;
+        private EvroNoApi _evroNoApi;
         private readonly IServerMemoryStorage _serverMemoryStorage; 
         private IContainer components;
 
@@ -42,13 +43,14 @@ namespace EvroNo.Server
             {
                 _logger.Log("{0} Server starting...", Constants.ProductName); //Starting message, important to remain here as first entry in the log!!
 
-                var evroNoApi = Program.Kernal.Get<EvroNoApi>();
-                evroNoApi.Startup();
+                _evroNoApi = Program.Kernal.Get<EvroNoApi>();
+                _evroNoApi.Startup();
 
                 //Start the service
                 var port = Constants.DefaultPort;
                 if (System.Configuration.ConfigurationManager.AppSettings["ServicePort"] != null)
-                    int.TryParse(System.Configuration.ConfigurationManager.AppSettings["ServicePort"], out port);
+                    if (!int.TryParse(System.Configuration.ConfigurationManager.AppSettings["ServicePort"], out port))
+                        port = Constants.DefaultPort;
                 _logger.Log("Starting service host...");
                 _host = new ServiceHost(typeof(ApiService), new Uri(String.Format("net.tcp://localhost:{0}/EvroNo/Api", port)));
                 var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = Constants.MaximumBufferSize, MaxBufferSize = Constants.MaximumBufferSize, ReaderQuotas = { MaxArrayLength = Constants.MaximumBufferSize } };
@@ -78,8 +80,7 @@ namespace EvroNo.Server
             {
                 _logger.Log("{0} Server stopping...", Constants.ProductName); //Stopping message, important to remain here as first entry in the log!!
 
-                var evroNoApi = Program.Kernal.Get<EvroNoApi>();
-                evroNoApi.Shutdown(); 
+                _evroNoApi.Shutdown(); 
 
                 //Stop service host
                 _logger.Log("Stopping service host...");

@@ -102,7 +102,8 @@ namespace EvroNo.Server.Api
 			}
 
 
-			// Hand the document metadata to the resolver for the conditions
+			// Hand the document and its metadata to the resolver for the conditions
+			_resolver.Document = document.Document;
 			_resolver.Metadata = document.Metadata;
 
 			// Run through any conditions
@@ -128,7 +129,8 @@ namespace EvroNo.Server.Api
 			}
 			// Ties are broken by picking at random from the remaining candidates, which spreads
 			// new documents across equal cabinets.
-			return new Result<Cabinet>(validCabinets[Random.Next(validCabinets.Count)]);
+			lock (Random)
+				return new Result<Cabinet>(validCabinets[Random.Next(validCabinets.Count)]);
 		}
 	}
 }

@@ -57,13 +57,15 @@ namespace EvroNo.Server.Api
 			if (setting == null)
 				setting = Constants.DefaultPageSize.ToString();
 
-			int.TryParse(setting, out _pageSize);
+			if (!int.TryParse(setting, out _pageSize))
+				_pageSize = Constants.DefaultPageSize;
 
 			setting = ConfigurationManager.AppSettings["MaximumReturnedDocuments"];
 			if (setting == null)
 				setting = Constants.MaximumReturnedDocuments.ToString();
 
-			int.TryParse(setting, out _maximumReturnedDocuments);
+			if (!int.TryParse(setting, out _maximumReturnedDocuments))
+				_maximumReturnedDocuments = Constants.MaximumReturnedDocuments;
 
 			ReloadConfiguration();
 		}
@@ -127,6 +129,7 @@ namespace EvroNo.Server.Api
 			// against the license; otherwise the stored entity is updated field by field from the
 			// argument.
 			Cabinet cab = _dataStore.Cabinets.GetOne(new CabinetByIdQuery(cabinet.CabinetId));
+			bool rootPathChanged = cab != null && cab.RootPath != cabinet.RootPath;
 			if (cab == null)
 			{
 				if (!License.AllowMultipleCabinets)
@@ -156,9 +159,10 @@ namespace EvroNo.Server.Api
 				cab.SubPathPattern = cabinet.SubPathPattern;
 			}
 
-			// A new cabinet needs its root, index and documents folders and an empty index before
-			// any document arrives; CreateDirectory does nothing for folders that already exist.
-			if (cab == null || cab.RootPath != cabinet.RootPath)
+			// A new cabinet, or one moved to another root path, needs its root, index and documents
+			// folders and an empty index before any document arrives; CreateDirectory does nothing
+			// for folders that already exist.
+			if (cab == null || rootPathChanged)
 			{
 				// insure that all paths exist
 				string rootIndexPath = cabinet.RootPath;

@@ -191,18 +191,21 @@ namespace EvroNo.Server.Api
         {
             // Shutdown any outstanding tasks.
             List<ITaskWorker> workers;
-            // Only the reference to the worker list is taken under the lock. Each worker is then
-            // shut down outside it, so the lock is not held while shutdown runs.
+            // Only a copy of the worker list is taken under the lock, so workers that finish and
+            // remove themselves meanwhile do not disturb it. Each worker is then shut down outside
+            // it, so the lock is not held while shutdown runs.
             lock (_serverMemoryStorage.TaskWorkerLock)
             {
-                workers = _serverMemoryStorage.TaskWorkers;
+                workers = _serverMemoryStorage.TaskWorkers.ToList();
             }
 
             foreach (var worker in workers)
             {
-                _logger.Log("aborting worker " + worker.Task.TaskDescription + "...");
+                if (_logger != null)
+                    _logger.Log("aborting worker " + worker.Task.TaskDescription + "...");
                 worker.Shutdown(false);
-                _logger.Log("aborted worker " + worker.Task.TaskDescription + "...");
+                if (_logger != null)
+                    _logger.Log("aborted worker " + worker.Task.TaskDescription + "...");
             }
         }
 

@@ -70,6 +70,14 @@ namespace EvroNo.Server.Api
 				document.DateModified = DateTime.Now;
 				document.Size = documentInfo.Document.Size;
 				document.SizeOnDisk = documentInfo.Document.SizeOnDisk;
+
+				// As in SetDocumentPermissions, only the owner or an administrator changes the
+				// permissions; anyone else's save leaves them as they are.
+				if (document.OwnerId != session.UserId &&
+				    _dataStore.Users.GetOne(new UserByIdQuery(session.UserId)).Groups.All(g => g.GroupId != Group.AdministratorsGroup.GroupId))
+				{
+					documentInfo.Permissions = null;
+				}
 			}
 
 			UpdateDocumentMetadata(documentInfo.Document.DocumentId, documentInfo.Metadata);
@@ -298,6 +306,11 @@ namespace EvroNo.Server.Api
 			var path = Path.Combine(
 				Path.Combine(cabinet.RootPath, Constants.DocumentsFolder), Path.Combine(document.CabinetSubPath, document.ServerFileName));
 
+			if (!IsPathInsideFolder(path, Path.Combine(cabinet.RootPath, Constants.DocumentsFolder)))
+			{
+				throw new EvroNoException(ErrorMessages.InvalidArguments);
+			}
+
 			if (_fileManager.FileExists(path))
 			{
 				if (!_fileManager.DeleteFile(path))
@@ -441,7 +454,7 @@ namespace EvroNo.Server.Api
 						TotalMatches = matches,
 						ReturnedMatches = matches < _maximumReturnedDocuments ? matches : _maximumReturnedDocuments,
 						Filter = searchString,
-						DocumentIds = new Queue<Guid>(resIds)
+						DocumentIds = new Queue<Guid>(resIds.Take(_maximumReturnedDocuments))
 					};
 
 			_searchResultsCache.Add(sessionId, searchInformation);

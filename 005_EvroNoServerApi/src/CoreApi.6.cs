@@ -460,7 +460,7 @@ namespace EvroNo.Server.Api
                 }
                 else
                 {
-                    Cabinet selectedCabinet = cabinets.Where(c => c.CabinetId == info.Document.CabinetId).FirstOrDefault();
+                    Cabinet selectedCabinet = cabinets.Where(c => c.CabinetId == existingDocument.CabinetId).FirstOrDefault();
 
                     if (selectedCabinet == null)
                     {
@@ -477,7 +477,7 @@ namespace EvroNo.Server.Api
                     }
 
                     string parentDirectory = Path.Combine(selectedCabinet.RootPath, Constants.DocumentsFolder);
-                    string path = Path.Combine(info.Document.CabinetSubPath ?? string.Empty, info.Document.ServerFileName);
+                    string path = Path.Combine(existingDocument.CabinetSubPath ?? string.Empty, existingDocument.ServerFileName);
                     destinationPath = Path.Combine(parentDirectory, path);
 
                     if (!IsPathInsideFolder(destinationPath, parentDirectory))

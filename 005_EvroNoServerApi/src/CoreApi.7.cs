@@ -255,7 +255,8 @@ namespace EvroNo.Server.Api
             
             var data = _dataStore.DocumentMetadata.GetAll()
                 .Where(dm => dm.MetadataFieldId == metadataFieldId)
-                .Distinct();
+                .GroupBy(dm => new { dm.StringValue, dm.IntegerValue, dm.DateTimeValue, dm.BooleanValue, dm.FloatValue })
+                .Select(g => g.First());
 
             var result = new Result<List<DocumentMetadata>>(data.ToList());
             return result;
@@ -387,6 +388,10 @@ namespace EvroNo.Server.Api
             };
             
             lock (_serverMemoryStorage.TaskWorkerLock) {
+                // Checked again under the lock that registers the worker, so two rebuilds of one
+                // cabinet started at once cannot both pass the check above.
+                if (task.TaskTypeEnum == TaskTypes.RebuildIndex && IsTaskOnPrimaryObjectCurrentUnderway(TaskTypes.RebuildIndex, task.ObjectId.Value))
+                    throw new EvroNoException(ErrorMessages.TaskAlreadyInProgress);
                 _serverMemoryStorage.TaskWorkers.Add(worker);
             }
             worker.StartTask(); // Run it in the background.

@@ -289,6 +289,7 @@ namespace EvroNo.Server.Api {
 
         public Guid[] PerformSearch(string folder, Guid userId, Guid[] groupIds, string searchTerms, int maximumHits, out int totalHits) {
             var foundDocumentIds = new List<Guid>();
+            IndexSearcher searcher = null;
             try {
                 // Create query by parsing supplied search terms
                 if (searchTerms == null)
@@ -325,7 +326,7 @@ namespace EvroNo.Server.Api {
                 var directory = FSDirectory.Open(new DirectoryInfo(folder));
                 if (query == null)
                     query = parser.Parse(searchTerms);
-                var searcher = new IndexSearcher(DirectoryReader.Open(directory)); //read only
+                searcher = new IndexSearcher(DirectoryReader.Open(directory)); //read only
 
                 var topDocs = searcher.Search(query, null, maximumHits);
                 // totalHits counts all matches and can exceed maximumHits. scoreDocs holds at most
@@ -338,8 +339,6 @@ namespace EvroNo.Server.Api {
 
                     foundDocumentIds.Add(documentId);
                 }
-
-                searcher.IndexReader.Dispose();
             }
             catch (Exception ex) {
                 if (_logger != null)
@@ -348,6 +347,10 @@ namespace EvroNo.Server.Api {
                 // Unlike the other methods, a failed search is rethrown instead of returning a
                 // flag.
                 throw;
+            }
+            finally {
+                if (searcher != null)
+                    searcher.IndexReader.Dispose();
             }
 
             return foundDocumentIds.ToArray();

@@ -96,7 +96,8 @@ namespace EvroNo.Server.Api
 				pattern = ResolveStringUser(pattern, "User", User);
 
 			pattern = ResolveVariable(pattern, "ServerName", Environment.MachineName);
-			pattern = ResolveVariable(pattern, "Sequence", _dataStore.Sequences.GetNextSequenceNumber().ToString());
+			if (pattern.Contains(Constants.TokenStart + "Sequence" + Constants.TokenEnd))
+				pattern = ResolveVariable(pattern, "Sequence", _dataStore.Sequences.GetNextSequenceNumber().ToString());
 
 			if (Metadata != null && Metadata.Count > 0)
 			{
@@ -275,11 +276,11 @@ namespace EvroNo.Server.Api
 				if (value == "Size")
 					return Document.Size;
 				if (value == "OriginalFileName")
-					return Document.OriginalFileName;
+					return Document.OriginalFileName ?? string.Empty;
 				if (value == "Title")
-					return Document.Title;
+					return Document.Title ?? string.Empty;
 				if (value == "ClientName")
-					return Document.ClientName;
+					return Document.ClientName ?? string.Empty;
 			}
 
 			if (Owner != null)

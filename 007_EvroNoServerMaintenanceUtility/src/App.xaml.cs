@@ -62,8 +62,10 @@ namespace EvroNo.Server.Maintenance.Utility
             // Save the base folder
             AppDomain.CurrentDomain.SetData("DataDirectory", baseFolder);
 
-            // Load the server configuration
+            // Load the server configuration; without it the application is shutting down
             LoadServerConfiguration();
+            if (DbFactory == null)
+                return;
 
             // Get the window service
             IWindowService windowService = Kernal.Get<IWindowService>();

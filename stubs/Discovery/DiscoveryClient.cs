@@ -1,6 +1,7 @@
 // Stand-in for WCF Discovery (System.ServiceModel.Discovery): the client side. Find sends one
 // probe to the group out of the loopback interface and collects the hosts' answers for the
-// criteria's Duration.
+// criteria's Duration. Each Find opens and closes its own socket, so Dispose has nothing left to
+// release.
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
@@ -11,7 +12,7 @@ namespace System.ServiceModel.Discovery
     /// <summary>
     /// Finds service endpoints on this machine by probing.
     /// </summary>
-    public class DiscoveryClient
+    public class DiscoveryClient : IDisposable
     {
         /// <summary>
         /// Creates a client that probes through the given endpoint.
@@ -76,6 +77,13 @@ namespace System.ServiceModel.Discovery
                 }
             }
             return response;
+        }
+
+        /// <summary>
+        /// Ends the client.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -220,6 +220,22 @@ namespace EvroNo.Tests
             cabinet.CabinetName = "Default";
             Assert.Equal(ErrorMessages.DuplicateCabinetName, _api.SaveCabinet(_session, cabinet).Message);
             Assert.Equal("Samples", _api.GetCabinet(_session, Constants.SampleCabinetId).ReturnValue.CabinetName);
+
+            // A cabinet moved to another root path gets its folders there.
+            var rootPath = cabinet.RootPath;
+            cabinet.CabinetName = "Samples";
+            cabinet.RootPath = Directory.CreateDirectory(Path.Combine(_fixture.Folder, "Moved samples")).FullName;
+            try
+            {
+                Assert.True(_api.SaveCabinet(_session, cabinet).WasSuccessful);
+                Assert.True(Directory.Exists(Path.Combine(cabinet.RootPath, Constants.IndexFolder)));
+                Assert.True(Directory.Exists(Path.Combine(cabinet.RootPath, Constants.DocumentsFolder)));
+            }
+            finally
+            {
+                cabinet.RootPath = rootPath;
+                Assert.True(_api.SaveCabinet(_session, cabinet).WasSuccessful);
+            }
         }
 
         [Fact]
@@ -256,6 +272,8 @@ namespace EvroNo.Tests
 
             var sample = new DocumentMetadata { DocumentId = SampleDocumentId, MetadataFieldId = field.MetadataFieldId, StringValue = "Red" };
             Assert.True(_api.SetDocumentMetadata(_session, sample.DocumentId, new List<DocumentMetadata> { sample }).WasSuccessful);
+            Assert.Equal("Red", _api.GetMetadataFieldUniqueValues(_session, field.MetadataFieldId).ReturnValue.Single().StringValue);
+            Upload("Red letter", new byte[] { 1 }, field.MetadataFieldId, "Red");
             Assert.Equal("Red", _api.GetMetadataFieldUniqueValues(_session, field.MetadataFieldId).ReturnValue.Single().StringValue);
         }
 
@@ -312,6 +330,147 @@ namespace EvroNo.Tests
             Assert.Single(_api.GetSearchResults(_session).ReturnValue.Rows);
             Assert.Equal(tagged, Search("Region:Zanzibar").Rows.Single().Values[0]);
             Assert.Equal(0, Search("Title:nowhere").TotalMatches);
+        }
+
+        [Fact]
+        public void AWriterChangesADocumentButNotItsPermissionsNorAnotherDocumentsFile()
+        {
+            var writer = new User { LoginId = "wendy", FirstNames = "Wendy", LastName = "Writer", LoginPasswordHash = "one" };
+            Assert.True(_api.SaveUser(_session, writer).WasSuccessful);
+            Assert.True(_api.SetUserGroups(_session, writer.UserId, new List<Group> { Group.UsersGroup }).WasSuccessful);
+            var mine = Upload("Wendy's draft", new byte[] { 1, 1 }, Guid.Empty, null);
+            var other = Upload("Another draft", new byte[] { 2, 2 }, Guid.Empty, null);
+            var granted = new List<DocumentPermission> { new DocumentPermission { DocumentId = mine, UserId = writer.UserId, Read = true, Write = true } };
+            Assert.True(_api.SetDocumentPermissions(_session, mine, granted).WasSuccessful);
+            var session = _api.LogIn("wendy", "one", Guid.Empty).ReturnValue.SessionId;
+            try
+            {
+                var information = _api.GetDocumentInformation(session, mine).ReturnValue;
+                information.Document.Title = "Wendy's letter";
+                information.Permissions = new List<DocumentPermission> { new DocumentPermission { DocumentId = mine, GroupId = Group.UsersGroup.GroupId, Read = true, Write = true, Delete = true } };
+                Assert.True(_api.SaveDocument(session, information).WasSuccessful);
+                Assert.Equal("Wendy's letter", _api.GetDocument(_session, mine).ReturnValue.Title);
+                Assert.Equal(writer.UserId, _api.GetDocumentPermissions(_session, mine).ReturnValue.Single().UserId);
+
+                // A new version names the other document's file: its own file is written.
+                var otherDocument = _api.GetDocument(_session, other).ReturnValue;
+                var version = new Document { DocumentId = mine, Title = "Wendy's letter", OriginalFileName = "letter.bin", Size = 3, SizeOnDisk = 3,
+                                             CabinetId = otherDocument.CabinetId, CabinetSubPath = otherDocument.CabinetSubPath, ServerFileName = otherDocument.ServerFileName };
+                Assert.True(_api.DocumentUploadBegin(session, new DocumentInformation { Document = version }).WasSuccessful);
+                Assert.True(_api.DocumentUploadData(session, new byte[] { 3, 3, 3 }).WasSuccessful);
+                var end = _api.DocumentUploadEnd(session);
+                Assert.True(end.WasSuccessful, end.Message);
+                Assert.Equal(new byte[] { 3, 3, 3 }, File.ReadAllBytes(DocumentFile(_api.GetDocument(_session, mine).ReturnValue)));
+                Assert.Equal(new byte[] { 2, 2 }, File.ReadAllBytes(DocumentFile(otherDocument)));
+            }
+            finally
+            {
+                _api.LogOut(session);
+            }
+        }
+
+        [Fact]
+        public void ADocumentWhoseFileLiesOutsideItsCabinetIsNotDeleted()
+        {
+            var outside = Path.Combine(_fixture.Folder, "outside.txt");
+            File.WriteAllText(outside, "keep");
+            var document = new Document { CabinetId = DefaultCabinetId, Title = "Escapee", OriginalFileName = "outside.txt", CabinetSubPath = Path.Combine("..", ".."), ServerFileName = "outside.txt" };
+            Assert.True(_api.SaveDocument(_session, new DocumentInformation { Document = document }).WasSuccessful);
+
+            Assert.Equal(ErrorMessages.InvalidArguments, _api.DeleteDocument(_session, document.DocumentId).Message);
+            Assert.Equal("keep", File.ReadAllText(outside));
+        }
+
+        [Fact]
+        public void ACabinetConditionOnTheClientNameIsMetOnlyByThatClient()
+        {
+            var cabinet = _api.GetCabinet(_session, DefaultCabinetId).ReturnValue;
+            cabinet.ConditionValueA = "ClientName";
+            cabinet.ConditionValueB = "Scanner";
+            Assert.True(_api.SaveCabinet(_session, cabinet).WasSuccessful);
+            try
+            {
+                var scanned = Upload("Scanned page", new byte[] { 4 }, Guid.Empty, null, "Scanner");
+                Assert.Equal(DefaultCabinetId, _api.GetDocument(_session, scanned).ReturnValue.CabinetId);
+                var unnamed = new Document { Title = "Unnamed page", OriginalFileName = "page.bin", Size = 1, SizeOnDisk = 1 };
+                Assert.Equal(ErrorMessages.NoCabinetAvailable, _api.DocumentUploadBegin(_session, new DocumentInformation { Document = unnamed }).Message);
+            }
+            finally
+            {
+                cabinet.ConditionValueA = null;
+                cabinet.ConditionValueB = null;
+                Assert.True(_api.SaveCabinet(_session, cabinet).WasSuccessful);
+            }
+        }
+
+        [Fact]
+        public void TheFileNamingSequenceIsTakenOnlyWhereThePatternHasIt()
+        {
+            var configuration = _api.GetServerConfiguration(_session).ReturnValue;
+            var pattern = configuration.FileNamingPattern;
+            configuration.FileNamingPattern = "<Sequence>_<Title>";
+            Assert.True(_api.SetServerConfiguration(_session, configuration).WasSuccessful);
+            try
+            {
+                var numbers = new[] { "First in sequence", "Second in sequence" }
+                    .Select(title => int.Parse(_api.GetDocument(_session, Upload(title, new byte[] { 5 }, Guid.Empty, null)).ReturnValue.ServerFileName.Split('_')[0]))
+                    .ToArray();
+                Assert.Equal(numbers[0] + 1, numbers[1]);
+            }
+            finally
+            {
+                configuration.FileNamingPattern = pattern;
+                Assert.True(_api.SetServerConfiguration(_session, configuration).WasSuccessful);
+            }
+        }
+
+        [Fact]
+        public void ShutdownStopsEveryWorkerWithoutALoggerWhileWorkersEnd()
+        {
+            var storage = new ServerMemoryStorage();
+            var workers = new[] { new EndingWorker(storage), new EndingWorker(storage) };
+            lock (storage.TaskWorkerLock)
+                storage.TaskWorkers.AddRange(workers);
+            var api = new EvroNoApi(new EvroNo.Data.EF.SqlServerCe.DataStore(), new DesktopFileManager(), new LuceneIndexManager(), null, storage);
+
+            api.Shutdown();
+            Assert.All(workers, w => Assert.True(w.IsShuttingDown));
+        }
+
+        /// <summary>
+        /// A worker that ends as soon as it is told to shut down, taking itself off the list the
+        /// way TaskStart's TaskFinished handler does.
+        /// </summary>
+        private sealed class EndingWorker : ITaskWorker
+        {
+            private readonly ServerMemoryStorage _storage;
+
+            public EndingWorker(ServerMemoryStorage storage)
+            {
+                _storage = storage;
+            }
+
+            public bool HasBeenCancelled { get; private set; }
+            public bool IsShuttingDown { get; private set; }
+            public Task Task { get; } = new Task { TaskDescription = "Ending" };
+            public event EventHandler TaskFinished;
+
+            public void StartTask()
+            {
+            }
+
+            public void Cancel(bool wait)
+            {
+                HasBeenCancelled = true;
+            }
+
+            public void Shutdown(bool wait)
+            {
+                IsShuttingDown = true;
+                lock (_storage.TaskWorkerLock)
+                    _storage.TaskWorkers.Remove(this);
+                TaskFinished?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         [Fact]
@@ -375,9 +534,9 @@ namespace EvroNo.Tests
             Assert.Equal(ErrorMessages.NotLicensedForSqlServer, Assert.Throws<EvroNoException>(() => api.Startup()).Message);
         }
 
-        private Guid Upload(string title, byte[] data, Guid fieldId, string value)
+        private Guid Upload(string title, byte[] data, Guid fieldId, string value, string clientName = null)
         {
-            var document = new Document { Title = title, OriginalFileName = title + ".bin", Size = data.Length, SizeOnDisk = data.Length };
+            var document = new Document { Title = title, OriginalFileName = title + ".bin", ClientName = clientName, Size = data.Length, SizeOnDisk = data.Length };
             var metadata = new List<DocumentMetadata>();
             if (fieldId != Guid.Empty)
                 metadata.Add(new DocumentMetadata { DocumentId = document.DocumentId, MetadataFieldId = fieldId, StringValue = value });
@@ -389,6 +548,12 @@ namespace EvroNo.Tests
             var end = _api.DocumentUploadEnd(_session);
             Assert.True(end.WasSuccessful, end.Message);
             return document.DocumentId;
+        }
+
+        private string DocumentFile(Document document)
+        {
+            var cabinet = _api.GetCabinet(_session, document.CabinetId).ReturnValue;
+            return Path.Combine(cabinet.RootPath, Constants.DocumentsFolder, document.CabinetSubPath, document.ServerFileName).Replace('\\', Path.DirectorySeparatorChar);
         }
 
         private SearchResult Search(string terms)

@@ -129,7 +129,7 @@ namespace EvroNo.Server.License.Utility.Services
                     messageBoxImage = MessageBoxImage.Asterisk;
                     break;
                 case GenericMessageBoxIcon.Warning:
-                    messageBoxImage = MessageBoxImage.Hand;
+                    messageBoxImage = MessageBoxImage.Exclamation;
                     break;
             }
 

@@ -49,7 +49,7 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 			
 			var latestUpdate = GetLatestUpdate();
 			this.Updates = new ObservableCollection<DatabaseUpdate>(LoadUpdates(latestUpdate));
-			this.Message = this.Updates.Count == 0 ? "Database is up-to-date." : "Ready";
+			this.Message = this.Updates.Count == 0 ? "Database is up-to-date." : this.Updates[0].ImageUrl == FailedImageUrl ? this.Updates[0].DisplayName : "Ready";
 		}
 
 		#endregion
@@ -223,8 +223,12 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception x)
 			{
+				// No update is offered from a folder that could not be read in full: the failure is
+				// listed in their place.
+				updates.Clear();
+				updates.Add(new DatabaseUpdate { DisplayName = "Failed to load the updates: " + x.Message, ImageUrl = FailedImageUrl });
 			}
 
 			return updates.ToArray();

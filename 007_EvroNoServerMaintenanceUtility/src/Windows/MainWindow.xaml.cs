@@ -19,8 +19,9 @@ namespace EvroNo.Server.Maintenance.Utility.Windows
         protected override void OnClosing(CancelEventArgs e)
         {
             // Closing is cancelled unless the view model's WindowResult is true; DataContext must
-            // be a WindowViewModel, otherwise this cast throws.
+            // be a WindowViewModel, otherwise this cast throws. The base raises Closing.
             e.Cancel = !((WindowViewModel)DataContext).WindowResult;
+            base.OnClosing(e);
         }
 
         /// <summary>
