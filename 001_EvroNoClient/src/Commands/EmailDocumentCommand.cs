@@ -28,8 +28,7 @@ namespace EvroNo.Client.Commands
         private readonly IWindowService _windowService;
         private readonly IApi _apiService;
         /// <summary>
-        /// Never cleared, so files from an earlier Execute on the same instance are attached again
-        /// on later runs.
+        /// Cleared at the start of each Execute, so only this run's files are attached.
         /// </summary>
         private List<string> _attachments = new List<string>();
 
@@ -49,6 +48,7 @@ namespace EvroNo.Client.Commands
                 // The parameter must be a SearchResultRowBase array; any other type throws
                 // InvalidCastException here.
                 var documents = (SearchResultRowBase[])parameter;
+                _attachments.Clear();
 
                 if (!Directory.Exists(_localData.WorkingFolder))
                 {
@@ -138,8 +138,9 @@ namespace EvroNo.Client.Commands
                 // Display(true) is modal and blocks until the mail window closes.
                 mailItem.Display(true);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                _windowService.ShowMessage(string.Format("An error occurred whilst attempting to email the documents:\n\n{0}", ex.Message), "Email Failed");
             }
         }
 

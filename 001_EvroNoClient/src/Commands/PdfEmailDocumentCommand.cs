@@ -29,8 +29,8 @@ namespace EvroNo.Client.Commands
         private readonly IWindowService _windowService;
         private readonly IApi _apiService;
         /// <summary>
-        /// Never cleared, so files from an earlier run on the same instance are converted and
-        /// attached again.
+        /// Cleared at the start of each Execute, so only this run's files are converted and
+        /// attached.
         /// </summary>
         private List<string> _attachments = new List<string>();
 
@@ -48,6 +48,7 @@ namespace EvroNo.Client.Commands
             if (parameter != null)
             {
                 var documents = (SearchResultRowBase[])parameter;
+                _attachments.Clear();
 
                 if (!Directory.Exists(_localData.WorkingFolder))
                 {
@@ -124,10 +125,16 @@ namespace EvroNo.Client.Commands
 							// "a.PDF" is attached unchanged.
 							if (!(_attachment.Substring(_attachment.LastIndexOf('.') + 1).ToLower() == "pdf"))
 							{
-								// "C:\w\report.docx" gives "report.pdf". A name with no dot makes
-								// LastIndexOf return -1, Substring throws, and the catch below
-								// abandons the whole mail.
-								var fileName = String.Format("{0}.pdf", _attachment.Substring(0, _attachment.LastIndexOf('.')).Substring(_attachment.LastIndexOf('\\') + 1));
+								// "C:\w\report.docx" gives "report.pdf"; a name with no extension
+								// gives "report.pdf" from "C:\w\report".
+								var fileName = String.Format("{0}.pdf", System.IO.Path.GetFileNameWithoutExtension(_attachment));
+								// When an earlier file of this mail already took that PDF, e.g.
+								// "report.docx" and "Report.xlsx", the extension is kept, giving
+								// "Report.xlsx.pdf", so one PDF does not overwrite the other.
+								if (updatedAttachments.Exists(a => String.Equals(a, System.IO.Path.GetTempPath() + fileName, StringComparison.OrdinalIgnoreCase)))
+								{
+									fileName = String.Format("{0}.pdf", System.IO.Path.GetFileName(_attachment));
+								}
 								// The settings are written to the user registry before printing,
 								// so the printer can run without prompts and write into the temp
 								// folder under a known name.
@@ -142,9 +149,9 @@ namespace EvroNo.Client.Commands
 								printer.SetValue("ShowProgress", "no");
 								printer.SetValue("ShowProgressFinished", "no");
 								printer.WriteSettings(PdfSettingsFileType.UserRegistry);								
-								// The next step assumes the PDF already exists once this returns.
-								// If the print is still running when the file is attached, the
-								// attach can fail.
+								// A PDF left by an earlier mail is removed, so the wait below only
+								// ends once this print has written its own.
+								File.Delete(System.IO.Path.GetTempPath() + fileName);
 								PdfUtil.PrintFile(
 							       sourceFile,
 							       printerName);
@@ -154,6 +161,13 @@ namespace EvroNo.Client.Commands
 								// GetTempPath ends with a separator, so this is the temp folder
 								// followed directly by the file name.
 								string newAttachmentPath = String.Format(@"{1}{0}", fileName, temp);
+
+								// The printer writes the PDF after PrintFile returns, so it is
+								// waited for, up to a minute, before it is attached.
+								for (var wait = 0; wait < 600 && !File.Exists(newAttachmentPath); wait++)
+								{
+									System.Threading.Thread.Sleep(100);
+								}
 
 								updatedAttachments.Add(newAttachmentPath);
 							}
@@ -185,9 +199,9 @@ namespace EvroNo.Client.Commands
 				mailItem.Display(true);
 
 			}
-			catch (System.Exception)
+			catch (System.Exception ex)
 			{
-
+				_windowService.ShowMessage(string.Format("An error occurred whilst attempting to email the documents as PDF:\n\n{0}", ex.Message), "Email Failed");
 			}
         }
 

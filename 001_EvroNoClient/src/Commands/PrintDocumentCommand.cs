@@ -24,7 +24,7 @@ namespace EvroNo.Client.Commands
         private readonly IWindowService _windowService;
         private readonly IApi _apiService;
         /// <summary>
-        /// Never cleared, so each later Execute on the same instance reprints the earlier files.
+        /// Cleared at the start of each Execute, so only this run's files are printed.
         /// </summary>
         private List<string> _printDocuments = new List<string>();
 
@@ -41,6 +41,7 @@ namespace EvroNo.Client.Commands
             if (parameter != null)
             {
                 var documents = (SearchResultRowBase[])parameter;
+                _printDocuments.Clear();
                 if (!Directory.Exists(_localData.WorkingFolder))
                 {
                     Directory.CreateDirectory(_localData.WorkingFolder);
@@ -109,20 +110,24 @@ namespace EvroNo.Client.Commands
                         ProcessStartInfo info = new ProcessStartInfo();
                         info.UseShellExecute = true;
                         // The "Print" verb uses the handler registered for the file type. A type
-                        // with no such handler throws, and the catch then skips every later file.
+                        // with no such handler throws, and the catch then skips every later file
+                        // and tells the user.
                         info.Verb = "Print";
 
                         info.FileName = _printDocument;
 
                         info.CreateNoWindow = true;
                         info.WindowStyle = ProcessWindowStyle.Hidden;
-                        Process.Start(info);
+                        using (Process.Start(info))
+                        {
+                        }
                     }
      
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                _windowService.ShowMessage(string.Format("An error occurred whilst attempting to print the documents:\n\n{0}", ex.Message), "Print Failed");
             }
         }
 

@@ -24,7 +24,7 @@ namespace EvroNo.Client.Commands
         private readonly IWindowService _windowService;
         private readonly IApi _apiService;
         /// <summary>
-        /// Never cleared, so files from earlier runs on the same instance are printed again.
+        /// Cleared at the start of each Execute, so only this run's files are printed.
         /// </summary>
         private List<string> _printDocuments = new List<string>();
 
@@ -41,6 +41,7 @@ namespace EvroNo.Client.Commands
             if (parameter != null)
             {
                 var documents = (SearchResultRowBase[])parameter;                
+                _printDocuments.Clear();
 				
                 if (!Directory.Exists(_localData.WorkingFolder))
                 {
@@ -123,15 +124,18 @@ namespace EvroNo.Client.Commands
 						info.WindowStyle = ProcessWindowStyle.Hidden;
 
 						// Returns without waiting for the print. An exception aborts the remaining
-						// files, because the try surrounds the whole loop.
-						Process.Start(info);
+						// files, because the try surrounds the whole loop, and is shown to the user.
+						using (Process.Start(info))
+						{
+						}
 
 					}
      
 				}
 			}
-			catch (System.Exception)
+			catch (System.Exception ex)
 			{
+				_windowService.ShowMessage(string.Format("An error occurred whilst attempting to print the documents to the PDF printer:\n\n{0}", ex.Message), "Print Failed");
 			}
 		}
 

@@ -27,6 +27,7 @@ namespace EvroNo.Client.Helpers
             {
                 OutlookDataObject dobj = new OutlookDataObject(dataObject);
                 string[] filenames = (string[])dobj.GetData("FileGroupDescriptorW");
+                var outlookFiles = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 for (int i = 0; i < filenames.Length; i++)
                 {
                     // Index i of FileContents matches index i of the name list; a null stream
@@ -54,8 +55,13 @@ namespace EvroNo.Client.Helpers
                         }
                         //Copy the file to the expected location
                         string outfilename = Path.Combine(workingFolder, filenames[i]);
-                        // The Outlook file name is used as given, so a second attachment with the
-                        // same name targets the same path.
+                        // The Outlook file name is used as given unless an earlier attachment of
+                        // this drag took it (ignoring case); then the attachment's index is put in
+                        // front, e.g. "1_report.pdf", so the second does not overwrite the first.
+                        for (int n = i; !outlookFiles.Add(outfilename); n++)
+                        {
+                            outfilename = Path.Combine(workingFolder, string.Format("{0}_{1}", n, filenames[i]));
+                        }
                         fileManager.CopyFile(fillerFolder, outfilename);
                     }
                 }
@@ -276,7 +282,8 @@ namespace EvroNo.Client.Helpers
 
                     String tempName = allFiles[j].Split('/')[0];
                     string existingFilePath = tempName.Substring(allFiles[j].Split('/')[0].LastIndexOf('\\') + 1);
-                    if (existingFilePath == newFileName)
+                    // Names are compared ignoring case, as the file system does.
+                    if (string.Equals(existingFilePath, newFileName, StringComparison.OrdinalIgnoreCase))
                     {
                         newFileName = string.Format("{0}_{1}", directories[i], newFileName);
                         break;

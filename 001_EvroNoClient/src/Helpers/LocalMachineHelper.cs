@@ -34,6 +34,7 @@ namespace EvroNo.Client.Helpers
                         return string.Empty;
 
 	                var ntName = currentWindowsUser.Name;
+                    currentWindowsUser.Dispose();
                     var letterIndex = ntName.IndexOf("\\");
 
                     // Drops any "DOMAIN\" prefix, then splits the account name with

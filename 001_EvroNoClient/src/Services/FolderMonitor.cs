@@ -136,20 +136,22 @@ namespace EvroNo.Client.Services
                 return true;
             }
 
-            FileInfo fileInfo;
+            // The attributes are read inside the try, as the file can still go after the check
+            // above and reading them then throws.
+            FileAttributes attributes;
             try
             {
-                fileInfo = new FileInfo(path);
+                attributes = new FileInfo(path).Attributes;
             }
             catch (Exception)
             {
                 return true;
             }
 
-            if ((fileInfo.Attributes & FileAttributes.Temporary) > 0
-                || (fileInfo.Attributes & FileAttributes.System) > 0
-                || (fileInfo.Attributes & FileAttributes.Hidden) > 0
-                || (fileInfo.Attributes & FileAttributes.Directory) > 0)
+            if ((attributes & FileAttributes.Temporary) > 0
+                || (attributes & FileAttributes.System) > 0
+                || (attributes & FileAttributes.Hidden) > 0
+                || (attributes & FileAttributes.Directory) > 0)
             {
                 return true;
             }

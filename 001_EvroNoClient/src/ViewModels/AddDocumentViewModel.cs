@@ -377,6 +377,9 @@ namespace EvroNo.Client.ViewModels
                 }
 
                 _documentId = documentInformation.Document.DocumentId;
+                // UploadSuccess takes the head entry off the batch list, so finding it still at the
+                // head afterwards means this file failed.
+                var batchEntry = IsBatchProcess ? _localData.BatchImportFiles.FirstOrDefault() : null;
                 var window = new TransferProgressWindow();
                 var vm =
                     App.Kernal.Get<TransferProgressViewModel>();
@@ -385,9 +388,10 @@ namespace EvroNo.Client.ViewModels
                 vm.Upload(new[] { documentInformation }, UploadSuccess);
                 _windowService.ShowDialog(window, vm);
 
-                // On failure this is skipped by the exception, so a batch stops at the failing
-                // file.
-                if (_localData.BatchImportFiles != null && _localData.BatchImportFiles.Count > 0)
+                // On failure the entry is still at the head, or this is skipped by the exception, so
+                // a batch stops at the failing file; a single add never moves on to a batch entry.
+                if (IsBatchProcess && _localData.BatchImportFiles != null && _localData.BatchImportFiles.Count > 0
+                    && _localData.BatchImportFiles.First() != batchEntry)
                 {
                     DoNextAdd(_localData.BatchImportFiles.First());
                 }
@@ -439,7 +443,7 @@ namespace EvroNo.Client.ViewModels
 
             // The head entry is removed only after a successful upload, which makes the next
             // DoNextAdd pick up the following file.
-            if (IsBatchProcess || (_localData.BatchImportFiles != null && _localData.BatchImportFiles.Count > 0))
+            if (IsBatchProcess && (_localData.BatchImportFiles != null && _localData.BatchImportFiles.Count > 0))
             {
                 _processedBatchFiles.Add(_localData.BatchImportFiles.First());
                 _localData.BatchImportFiles.Remove(_localData.BatchImportFiles.First());

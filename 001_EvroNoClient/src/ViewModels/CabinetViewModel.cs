@@ -189,9 +189,10 @@ namespace EvroNo.Client.ViewModels
 			CanSearch = cabinet.CanSearch ?? false;
 			CanAddDocuments = cabinet.CanAddDocuments ?? false;
 			SubPathPattern = cabinet.SubPathPattern;
+			_cabinet.MaximumSize = cabinet.MaximumSize;
 
 			// Picks the largest unit the size reaches and rounds down, e.g. 1610612736 bytes (1.5
-			// GB) shows as 1 GB, so saving without editing writes back 1073741824.
+			// GB) shows as 1 GB; Save keeps the exact stored size unless the shown size is changed.
 			if (cabinet.MaximumSize >= 1099511627776L) // TB
 			{
 				MaximumSize = (int)(cabinet.MaximumSize / 1099511627776L);
@@ -231,18 +232,19 @@ namespace EvroNo.Client.ViewModels
 			if (!this.IsValid)
 				return false;
 
+			// A size still showing the stored limit rounded down in its unit is left as stored.
 			switch (StorageSize)
 			{
 				case "TB":
 					// The cast to long comes first so the multiply does not overflow int; for
 					// example 2 TB is 2199023255552 bytes.
-					_cabinet.MaximumSize = (long)MaximumSize * 1099511627776;
+					if (MaximumSize != _cabinet.MaximumSize / 1099511627776) _cabinet.MaximumSize = (long)MaximumSize * 1099511627776;
 					break;
 				case "GB":
-					_cabinet.MaximumSize = (long)MaximumSize * 1073741824;
+					if (MaximumSize != _cabinet.MaximumSize / 1073741824) _cabinet.MaximumSize = (long)MaximumSize * 1073741824;
 					break;
 				default:
-					_cabinet.MaximumSize = (long)MaximumSize * 1048576;
+					if (MaximumSize != _cabinet.MaximumSize / 1048576) _cabinet.MaximumSize = (long)MaximumSize * 1048576;
 					break;
 			}
 

@@ -63,7 +63,7 @@ namespace EvroNo.Client.ViewModels
       _windowService = windowService;
       _applicationData = applicationData;
       _selectionPermission = new Permission();
-      _selectedSearchResults = new System.Collections.ObjectModel.ObservableCollection<object>();
+      SelectedSearchResults = new System.Collections.ObjectModel.ObservableCollection<object>();
       // Captures the dispatcher of the creating thread. The view model must therefore be built on
       // the UI thread for row marshalling to work.
       Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
@@ -171,9 +171,8 @@ namespace EvroNo.Client.ViewModels
         _selectedSearchResults = value;
         if (_selectedSearchResults != null)
         {
-          // Permissions are recomputed on every selection change. The collection created in the
-          // constructor is assigned to the field directly, so it is only tracked once this setter
-          // runs.
+          // Permissions are recomputed on every selection change, including in the collection
+          // created in the constructor, which is assigned through this setter too.
           _selectedSearchResults.CollectionChanged += (s, a) => RefreshUsersPermissions();
         }
       }
@@ -633,8 +632,8 @@ namespace EvroNo.Client.ViewModels
     }
 
     /// <summary>
-    /// Any exception ends the transfer silently. The drop target keeps whatever bytes were already
-    /// written.
+    /// Any exception is shown and passed on, so the drop target sees the transfer fail instead of
+    /// keeping whatever bytes were already written.
     /// </summary>
     private void GetFileContent(Tuple<Stream, string> info)
     {
@@ -643,7 +642,7 @@ namespace EvroNo.Client.ViewModels
       // Item2 carries the ExtraInfo string of the file descriptor, which is the DocumentId.
       var documentId = Guid.Parse(info.Item2);
       var result = _apiService.GetDocumentInformation(this._applicationData.SessionId, documentId);
-      if (!result.WasSuccessful) return;
+      if (!result.WasSuccessful) throw new EvroNoException("Failed to get document information: " + result.Message);
       var documentInformation = result.ReturnValue;
       var filePath = Path.Combine(_localData.WorkingFolder, documentInformation.Document.ServerFileName);
       // Files whose name resolves outside the working folder are skipped, and nothing is written
@@ -671,8 +670,13 @@ namespace EvroNo.Client.ViewModels
         }
       }
     }
-    catch (Exception)
+    catch (Exception ex)
     {
+      // A failure part-way through a download leaves the server-side download open, so it is
+      // ended here; with none open the call just fails.
+      _apiService.DocumentDownloadEnd(_applicationData.SessionId);
+      _windowService.ShowMessage(ex.Message, "Copy Document", GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
+      throw;
     }
   }
 

@@ -54,11 +54,13 @@ namespace EvroNo.Client.ViewModels
         protected override void Refresh()
         {
             // A new group has nothing on the server yet, so it is shown as it is instead of being
-            // fetched.
+            // fetched; a failed fetch leaves the name unchanged.
             var group = _group.IsNew
                             ? _group
                             : ApiHelper.MakeCall("Get Group",
                                 () => _apiService.GetGroup(_applicationData.SessionId, _group.GroupId));
+            if (group == null)
+                return;
             GroupName = group.GroupName;
         }
 

@@ -397,10 +397,9 @@ namespace EvroNo.Client.ViewModels
         private void MinimizeWindow()
         {
             IsVisible = false;
-            // Reads .Value on a nullable flag, so this throws if the user's MinimizeToSystemTray
-            // is unset. When minimised, the window shows either in the taskbar or as a tray icon,
-            // never both.
-            ShowInTaskbar = !_applicationData.User.MinimizeToSystemTray.Value;
+            // An unset MinimizeToSystemTray counts as false. When minimised, the window shows
+            // either in the taskbar or as a tray icon, never both.
+            ShowInTaskbar = !(_applicationData.User.MinimizeToSystemTray ?? false);
             WindowStyle = WindowStyle.ToolWindow;
             TaskbarIconVisible = !ShowInTaskbar;
         }
@@ -556,13 +555,14 @@ namespace EvroNo.Client.ViewModels
 
         private void ShowPageRequest(object sender, ShowPageEventArgs e)
         {
-            // If the requested page is already in the history, entries above it are dropped first.
-            // Stack order runs from the top, so index counts from the newest entry.
+            // If the requested page is already in the history below the current page, it and the
+            // entries above it are dropped first, as ShowPage pushes it again. Stack order runs
+            // from the top, so index counts from the newest entry.
             var list = _pageHistory.ToList();
             var index = list.IndexOf(e.Page);
-            if (index > -1)
+            if (index > 0)
             {
-                while (_pageHistory.Count > index)
+                while (_pageHistory.Count > list.Count - index - 1)
                 {
                     _pageHistory.Pop();
                 }
@@ -662,6 +662,9 @@ namespace EvroNo.Client.ViewModels
                         }
                         catch (IOException)
                         {
+                            // The batch count is taken back, as the file is counted again when
+                            // it is popped on a later pass.
+                            if (batch) currentCount--;
                             _fileEventQueue.Push(fileEvent);
                             continue;
                         }
@@ -723,7 +726,7 @@ namespace EvroNo.Client.ViewModels
                                 {
                                     WindowState = WindowState.Normal;
                                 }
-                                ShowPage(App.Kernal.Get<AddDocumentViewModel>(new ConstructorArgument("path", fileEvent.FullPath), new ConstructorArgument("isBatchProcess", false)));
+                                Application.Current.Dispatcher.Invoke(() => ShowPage(App.Kernal.Get<AddDocumentViewModel>(new ConstructorArgument("path", fileEvent.FullPath), new ConstructorArgument("isBatchProcess", false))));
                                 IsTopMost = false;
                             }
                             else
@@ -739,7 +742,7 @@ namespace EvroNo.Client.ViewModels
                                     {
                                         WindowState = WindowState.Normal;
                                     }
-                                    ShowPage(App.Kernal.Get<AddDocumentViewModel>(new ConstructorArgument("isBatchProcess", true), new ConstructorArgument("path", fileEvent.FullPath)));
+                                    Application.Current.Dispatcher.Invoke(() => ShowPage(App.Kernal.Get<AddDocumentViewModel>(new ConstructorArgument("isBatchProcess", true), new ConstructorArgument("path", fileEvent.FullPath))));
                                     IsTopMost = false;
                                 }
                             }

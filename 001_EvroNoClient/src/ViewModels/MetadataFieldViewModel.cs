@@ -122,10 +122,10 @@ namespace EvroNo.Client.ViewModels
         protected override void Refresh()
         {
             // A new tag has nothing on the server yet, so its own unsaved model is shown instead
-            // of fetching one.
+            // of fetching one, as it is when the fetch fails.
             MetadataField metadataField = _metadataField.IsNew
                                  ? _metadataField
-                                 : ApiHelper.MakeCall("Get Tag", () => _apiService.GetMetadataField(_applicationData.SessionId, _metadataField.MetadataFieldId));
+                                 : ApiHelper.MakeCall("Get Tag", () => _apiService.GetMetadataField(_applicationData.SessionId, _metadataField.MetadataFieldId)) ?? _metadataField;
 
             IsActive = metadataField.IsActive;
             MetadataFieldName = metadataField.MetadataFieldName;
@@ -226,9 +226,7 @@ namespace EvroNo.Client.ViewModels
                 default:
                     var stringField = (MetadataFieldStringViewModel)_fieldTypes[0];
                     stringField.DefaultValue = metadataField.DefaultValue;
-                    // This reads the page's own model, not the freshly fetched one, unlike the
-                    // other fields here.
-                    stringField.IsMultipleChoice = _metadataField.MultipleChoice ?? false;
+                    stringField.IsMultipleChoice = metadataField.MultipleChoice ?? false;
                     stringField.IsRestrictedToChoices = metadataField.RestrictToChoices;
                     // With no stored limit, the text length defaults to the system-wide maximum.
                     stringField.MaximumLength = metadataField.MaximumLength ?? Constants.MetadataMaximumStringLength;

@@ -246,8 +246,8 @@ namespace EvroNo.Client.ViewModels
                         if (download < (int) Constants.FileTransferBlockSize) break;
                     }
 
-                    // End is always called, even after cancellation, so the server-side download
-                    // is closed before returning.
+                    // End is always called, even after cancellation, and by the catch below after a
+                    // failure, so the server-side download is closed before returning.
                     var endResult = _apiService.DocumentDownloadEnd(_applicationData.SessionId);
 
                     if (worker.CancellationPending)
@@ -290,6 +290,8 @@ namespace EvroNo.Client.ViewModels
             }
             catch(Exception ex)
             {
+                // With no download open, as when the failure came before the begin, this just fails.
+                _apiService.DocumentDownloadEnd(_applicationData.SessionId);
                 _windowService.ShowMessage(
                     string.Format("An error occurred whilst attempting to download a document from the {0} server:" + "\n\n" + "{1}", Constants.ProductName, ex.Message),
                     string.Format("{0} Download Failed", Constants.ProductName),
@@ -394,7 +396,8 @@ namespace EvroNo.Client.ViewModels
                             }
                         }
 
-                        // End is called even after cancellation so the server session is closed.
+                        // End is called even after cancellation, and by the catch below after a
+                        // failure, so the server session is closed.
                         var endResult = _apiService.DocumentUploadEnd(_applicationData.SessionId);
 
                         if (worker.CancellationPending)
@@ -412,6 +415,8 @@ namespace EvroNo.Client.ViewModels
             }
             catch(Exception ex)
             {
+                // With no upload open, as when the failure came before the begin, this just fails.
+                _apiService.DocumentUploadEnd(_applicationData.SessionId);
                 _windowService.ShowMessage(
                     string.Format("An error occurred whilst attempting to upload '{0}' to the {1} server:" + "\n\n" + "{2}", filename, Constants.ProductName, ex.Message),
                     string.Format("{0} Upload Failed", Constants.ProductName),

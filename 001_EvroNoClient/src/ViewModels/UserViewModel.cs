@@ -83,12 +83,12 @@ namespace EvroNo.Client.ViewModels
             var user = _user.IsNew ? _user : ApiHelper.MakeCall(
                 "Get User",
                 () => _apiService.GetUser(_applicationData.SessionId, _user.UserId)
-                );
-            IsActive = _user.IsActive;
-            LoginId = _user.LoginId;
-            FirstNames = _user.FirstNames;
-            LastName = _user.LastName;
-            EnableAutomaticLogin = _user.EnableAutomaticLogin;
+                ) ?? _user;
+            IsActive = user.IsActive;
+            LoginId = user.LoginId;
+            FirstNames = user.FirstNames;
+            LastName = user.LastName;
+            EnableAutomaticLogin = user.EnableAutomaticLogin;
             Password = null;
             ConfirmPassword = null;
 
@@ -165,7 +165,7 @@ namespace EvroNo.Client.ViewModels
                 {
                     case "Password":
                     case "ConfirmPassword":
-                        if (!string.IsNullOrWhiteSpace(_password) && _password != _confirmPassword)
+                        if ((_user.IsNew || !string.IsNullOrWhiteSpace(_password)) && _password != _confirmPassword)
                             return "Passwords do not match";
                         break;
 

@@ -137,11 +137,11 @@ namespace EvroNo.Client.Views
             var pt = e.GetPosition(null);
             var diff = _mouseStart - pt;
             if (!(DataContext is DocumentsViewModel)) return;
-            // Both axes must pass the system drag distance, so a purely horizontal or vertical
-            // move never starts a drag.
+            // A move past the system drag distance on either axis starts a drag, so a purely
+            // horizontal or vertical move does too.
             if (e.LeftButton == MouseButtonState.Pressed
-                && Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance
-                && Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance)
+                && (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance
+                || Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance))
             {
                 // Set before the drag starts so that drag-over and drop events raised during it
                 // see an internal drag.
