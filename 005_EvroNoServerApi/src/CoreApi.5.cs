@@ -73,8 +73,7 @@ namespace EvroNo.Server.Api
 
 				// As in SetDocumentPermissions, only the owner or an administrator changes the
 				// permissions; anyone else's save leaves them as they are.
-				if (document.OwnerId != session.UserId &&
-				    _dataStore.Users.GetOne(new UserByIdQuery(session.UserId)).Groups.All(g => g.GroupId != Group.AdministratorsGroup.GroupId))
+				if (document.OwnerId != session.UserId && !AuthorizeSession(sessionId, Group.AdministratorsGroup))
 				{
 					documentInfo.Permissions = null;
 				}

@@ -287,8 +287,7 @@ namespace EvroNo.Tests
             var information = _api.GetDocumentInformation(_session, documentId).ReturnValue;
             Assert.Equal(5, information.Document.Size);
             Assert.Equal("Default", information.Document.Cabinet.CabinetName);
-            var file = Path.Combine(_fixture.Folder, "Default", Constants.DocumentsFolder, information.Document.CabinetSubPath, information.Document.ServerFileName);
-            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, File.ReadAllBytes(file.Replace('\\', Path.DirectorySeparatorChar)));
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, File.ReadAllBytes(DocumentFile(information.Document)));
             Assert.Equal("R-17", _api.GetDocumentMetadata(_session, documentId).ReturnValue.Single().StringValue);
             var permission = _api.GetDocumentPermissions(_session, documentId).ReturnValue.Single();
             Assert.Equal(Group.UsersGroup.GroupId, permission.GroupId);

@@ -131,7 +131,7 @@ namespace EvroNo.Client.Commands
 								// When an earlier file of this mail already took that PDF, e.g.
 								// "report.docx" and "Report.xlsx", the extension is kept, giving
 								// "Report.xlsx.pdf", so one PDF does not overwrite the other.
-								if (updatedAttachments.Exists(a => String.Equals(a, System.IO.Path.GetTempPath() + fileName, StringComparison.OrdinalIgnoreCase)))
+								if (updatedAttachments.Exists(a => String.Equals(System.IO.Path.GetFileName(a), fileName, StringComparison.OrdinalIgnoreCase)))
 								{
 									fileName = String.Format("{0}.pdf", System.IO.Path.GetFileName(_attachment));
 								}
