@@ -7,7 +7,7 @@
 set -euo pipefail
 
 root="$(cd "$(dirname "$0")" && pwd)"
-bin="${EVRONO_BIN:-$root/004_EvroNoServer/bin/Debug/net48}"
+bin="${EVRONO_BIN:-$root/EvroNo.Server/bin/Debug/net48}"
 # Helper.GetProductFolder(): CommonApplicationData\Vallerio\EvroNo, which Mono puts in /usr/share.
 product="/usr/share/Vallerio/EvroNo"
 lock="${EVRONO_LOCK:-/tmp/evrono-server.lock}"

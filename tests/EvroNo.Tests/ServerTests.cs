@@ -19,7 +19,7 @@ namespace EvroNo.Tests
     public sealed class StartedServer : IDisposable
     {
         private static readonly string Root = FindRoot();
-        private static readonly string ConfigPath = Path.Combine(Root, "004_EvroNoServer", "bin", "Debug", "net48", "EvroNo.Server.exe.config");
+        private static readonly string ConfigPath = Path.Combine(Root, "EvroNo.Server", "bin", "Debug", "net48", "EvroNo.Server.exe.config");
         private static readonly string LogPath = Path.Combine(Helper.GetProductFolder(), "EvroNo.log");
         private readonly string _config = File.ReadAllText(ConfigPath);
         private readonly long _logStart = File.Exists(LogPath) ? new FileInfo(LogPath).Length : 0;
