@@ -141,19 +141,19 @@ namespace EvroNo.Client.Helpers
                 PropertyInfo[] properties = searchResultRowType.GetProperties();
 
                 // Validate that the RowType class has the correct number of columns
-                if (properties.Length != ((Object[])result.Values).Length + 2)
+                if (properties.Length != result.Values.Length + 2)
                 {
                     throw new InvalidOperationException("SearchResultRow class does not have the correct number of columns");
                 }
 
                 // Copy the fixed number of search result columns from the result into the current row
-                row.DocumentId = (Guid)((Object[])result.Values)[0];
-                row.ServerFilename = (string)((Object[])result.Values)[1];
-                row.OriginalFilename = (string)((Object[])result.Values)[2];
-                row.DateModified = (DateTime)((Object[])result.Values)[3];
-                row.IsOwner = (bool)((Object[])result.Values)[4];
-                row.Size = (long)((Object[])result.Values)[5];
-                row.Flags = (DocumentFlags)((Object[])result.Values)[6];
+                row.DocumentId = (Guid)result.Values[0];
+                row.ServerFilename = (string)result.Values[1];
+                row.OriginalFilename = (string)result.Values[2];
+                row.DateModified = (DateTime)result.Values[3];
+                row.IsOwner = (bool)result.Values[4];
+                row.Size = (long)result.Values[5];
+                row.Flags = (DocumentFlags)result.Values[6];
 
                 // Cache the document icons for each extension
                 string fileExtension = row.FileExtension;
@@ -168,11 +168,11 @@ namespace EvroNo.Client.Helpers
                 row.FileTypeImage = fileTypeImages[fileExtension];
 
                 // Copy the tag columns into the current row
-                for (int columnIterator = Constants.FixedDocumentColumns; columnIterator < ((Object[]) result.Values).Length; columnIterator++)
+                for (int columnIterator = Constants.FixedDocumentColumns; columnIterator < result.Values.Length; columnIterator++)
                 {
                     // Value slot i fills property i minus FixedDocumentColumns, so this depends on
                     // the property order matching the column order.
-                    properties[columnIterator - Constants.FixedDocumentColumns].SetValue(row, ((Object[]) result.Values)[columnIterator], null);
+                    properties[columnIterator - Constants.FixedDocumentColumns].SetValue(row, result.Values[columnIterator], null);
                 }
 
                 return row;
