@@ -147,13 +147,13 @@ namespace EvroNo.Client.Helpers
                 }
 
                 // Copy the fixed number of search result columns from the result into the current row
-                row.DocumentId = (Guid)result.Values[0];
-                row.ServerFilename = (string)result.Values[1];
-                row.OriginalFilename = (string)result.Values[2];
-                row.DateModified = (DateTime)result.Values[3];
-                row.IsOwner = (bool)result.Values[4];
-                row.Size = (long)result.Values[5];
-                row.Flags = (DocumentFlags)result.Values[6];
+                row.DocumentId = (Guid)result.Values[Constants.ColumnIndexDocumentId];
+                row.ServerFilename = (string)result.Values[Constants.ColumnIndexServerFilename];
+                row.OriginalFilename = (string)result.Values[Constants.ColumnIndexOriginalFilename];
+                row.DateModified = (DateTime)result.Values[Constants.ColumnIndexDateModified];
+                row.IsOwner = (bool)result.Values[Constants.ColumnIndexIsOwner];
+                row.Size = (long)result.Values[Constants.ColumnIndexSize];
+                row.Flags = (DocumentFlags)result.Values[Constants.ColumnIndexFlags];
 
                 // Cache the document icons for each extension
                 string fileExtension = row.FileExtension;
