@@ -30,12 +30,12 @@ namespace EvroNo.Client.Helpers
 
             List<GridColumn> columns = Helper.GetColumnsFromString(documentColumns);
 
-            AssemblyName assemblyName = new AssemblyName { Name = "TempAssembly" };
+            AssemblyName assemblyName = new AssemblyName { Name = EvroNo.Client.Constants.SearchResultRowAssemblyName };
             // Each call defines a new run-only dynamic assembly, so every call yields a distinct
             // type, even for the same columns.
             AssemblyBuilder assemblyBuilder = Thread.GetDomain().DefineDynamicAssembly(assemblyName, AssemblyBuilderAccess.Run);
-            ModuleBuilder moduleBuilder = assemblyBuilder.DefineDynamicModule("TempModule");
-            TypeBuilder typeBuilder = moduleBuilder.DefineType("SearchResultRow", TypeAttributes.Public);
+            ModuleBuilder moduleBuilder = assemblyBuilder.DefineDynamicModule(EvroNo.Client.Constants.SearchResultRowModuleName);
+            TypeBuilder typeBuilder = moduleBuilder.DefineType(EvroNo.Client.Constants.SearchResultRowTypeName, TypeAttributes.Public);
             // The base class holds the fixed fields (id, file names, size, flags, icon) that every
             // row has.
             typeBuilder.SetParent(typeof(SearchResultRowBase));
