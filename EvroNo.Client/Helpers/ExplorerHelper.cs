@@ -13,8 +13,8 @@ namespace EvroNo.Client.Helpers
     public class ExplorerHelper
     {
 		/// <summary>
-		/// The commands dictionary must contain "PerformSearch" and "ShowPage", or the indexer
-		/// throws KeyNotFoundException.
+		/// The commands dictionary must contain the CommandPerformSearch and CommandShowPage keys,
+		/// or the indexer throws KeyNotFoundException.
 		/// </summary>
 		public static ObservableCollection<ExplorerItemViewModel> CreateExplorer(User user, Dictionary<string, System.Windows.Input.ICommand> commands, out ExplorerItemViewModel defaultItem)
 		{
@@ -23,16 +23,16 @@ namespace EvroNo.Client.Helpers
 				DisplayName = "My Documents",
 				ImageUrl = "/Images/Small/document.png",
 				IsExpanded = true,
-				Command = commands["PerformSearch"],
+				Command = commands[Constants.CommandPerformSearch],
 				CommandParameter = SearchQueryHelper.MyDocumentsQuery(user.UserId),
 				ExplorerItems = new ObservableCollection<ExplorerItemViewModel>
 				{
-					new ExplorerItemViewModel { DisplayName = "Today", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.MyDocumentsTodayQuery(user.UserId) },
-					new ExplorerItemViewModel { DisplayName = "Yesterday", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.MyDocumentsYesterdayQuery(user.UserId) },
-					new ExplorerItemViewModel { DisplayName = "This Week", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.MyDocumentsThisWeekQuery(user.UserId) },
-					new ExplorerItemViewModel { DisplayName = "Last Week", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.MyDocumentsLastWeekQuery(user.UserId) },
-					new ExplorerItemViewModel { DisplayName = "This Month", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.MyDocumentsThisMonthQuery(user.UserId) },
-					new ExplorerItemViewModel { DisplayName = "Last Month", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.MyDocumentsLastMonthQuery(user.UserId) }
+					new ExplorerItemViewModel { DisplayName = "Today", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.MyDocumentsTodayQuery(user.UserId) },
+					new ExplorerItemViewModel { DisplayName = "Yesterday", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.MyDocumentsYesterdayQuery(user.UserId) },
+					new ExplorerItemViewModel { DisplayName = "This Week", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.MyDocumentsThisWeekQuery(user.UserId) },
+					new ExplorerItemViewModel { DisplayName = "Last Week", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.MyDocumentsLastWeekQuery(user.UserId) },
+					new ExplorerItemViewModel { DisplayName = "This Month", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.MyDocumentsThisMonthQuery(user.UserId) },
+					new ExplorerItemViewModel { DisplayName = "Last Month", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.MyDocumentsLastMonthQuery(user.UserId) }
 				}
 			};
 
@@ -41,16 +41,16 @@ namespace EvroNo.Client.Helpers
 				DisplayName = "All Documents",
 				IsExpanded = true,
 				ImageUrl = "/Images/Small/document.png",
-				Command = commands["PerformSearch"],
+				Command = commands[Constants.CommandPerformSearch],
 				CommandParameter = SearchQueryHelper.AllDocumentsQuery(),
 				ExplorerItems = new ObservableCollection<ExplorerItemViewModel>
 				{
-					new ExplorerItemViewModel { DisplayName = "Today", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.AllDocumentsTodayQuery() },
-					new ExplorerItemViewModel { DisplayName = "Yesterday", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.AllDocumentsYesterdayQuery() },
-					new ExplorerItemViewModel { DisplayName = "This Week", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.AllDocumentsThisWeekQuery() },
-					new ExplorerItemViewModel { DisplayName = "Last Week", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.AllDocumentsLastWeekQuery() },
-					new ExplorerItemViewModel { DisplayName = "This Month", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.AllDocumentsThisMonthQuery() },
-					new ExplorerItemViewModel { DisplayName = "Last Month", Command = commands["PerformSearch"], CommandParameter = SearchQueryHelper.AllDocumentsLastMonthQuery() }
+					new ExplorerItemViewModel { DisplayName = "Today", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.AllDocumentsTodayQuery() },
+					new ExplorerItemViewModel { DisplayName = "Yesterday", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.AllDocumentsYesterdayQuery() },
+					new ExplorerItemViewModel { DisplayName = "This Week", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.AllDocumentsThisWeekQuery() },
+					new ExplorerItemViewModel { DisplayName = "Last Week", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.AllDocumentsLastWeekQuery() },
+					new ExplorerItemViewModel { DisplayName = "This Month", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.AllDocumentsThisMonthQuery() },
+					new ExplorerItemViewModel { DisplayName = "Last Month", Command = commands[Constants.CommandPerformSearch], CommandParameter = SearchQueryHelper.AllDocumentsLastMonthQuery() }
 				}
 			};
 			
@@ -75,20 +75,20 @@ namespace EvroNo.Client.Helpers
 				ImageUrl = "/Images/Small/setup.png",
 				ExplorerItems = new ObservableCollection<ExplorerItemViewModel>
 				{
-					new ExplorerItemViewModel { DisplayName = "Preferences", ImageUrl = "/Images/Small/Preferences.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<PreferencesViewModel>() },
-					new ExplorerItemViewModel { DisplayName = "Change Password", ImageUrl = "/Images/Small/Lock.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<ChangePasswordViewModel>() },
-					new ExplorerItemViewModel { DisplayName = "Choose Columns", ImageUrl = "/Images/Small/Column.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<ChooseColumnsViewModel>() }
+					new ExplorerItemViewModel { DisplayName = "Preferences", ImageUrl = "/Images/Small/Preferences.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<PreferencesViewModel>() },
+					new ExplorerItemViewModel { DisplayName = "Change Password", ImageUrl = "/Images/Small/Lock.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<ChangePasswordViewModel>() },
+					new ExplorerItemViewModel { DisplayName = "Choose Columns", ImageUrl = "/Images/Small/Column.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<ChooseColumnsViewModel>() }
 				}
 			};
 			
 			// The administration pages are only added for members of the Administrators group.
 			if(user.Groups.Any(g => g.GroupId == Group.AdministratorsGroup.GroupId))
 			{
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Server", ImageUrl = "/Images/Small/Server.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<ServerViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Users", ImageUrl = "/Images/Small/User.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<UsersViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Groups", ImageUrl = "/Images/Small/Group.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<GroupsViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Cabinets", ImageUrl = "/Images/Small/Cabinet.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<CabinetsViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Tags", ImageUrl = "/Images/Small/Tag.png", Command = commands["ShowPage"], CommandParameter = App.Kernal.Get<MetadataFieldsViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Server", ImageUrl = "/Images/Small/Server.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<ServerViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Users", ImageUrl = "/Images/Small/User.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<UsersViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Groups", ImageUrl = "/Images/Small/Group.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<GroupsViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Cabinets", ImageUrl = "/Images/Small/Cabinet.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<CabinetsViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Tags", ImageUrl = "/Images/Small/Tag.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<MetadataFieldsViewModel>() });
 			}
 
 			// Default selection is All Documents > Today. This relies on the child order above:
