@@ -23,13 +23,13 @@ namespace EvroNo.Client.Helpers
         public static SearchQuery AllDocumentsTodayQuery()
         {
             // A single date in IndexDateFormat matches only documents accessed on that calendar
-            // day. The ">" in the title separates the scope from the period.
-            return new SearchQuery { Title = String.Format("All Documents {0} Today", ">"), QueryText = String.Format("DateAccessed:{0}", DateTime.Now.ToString(Constants.IndexDateFormat)) };
+            // day. The BreadcrumbSeparator in the title separates the scope from the period.
+            return new SearchQuery { Title = String.Format("All Documents {0} Today", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:{0}", DateTime.Now.ToString(Constants.IndexDateFormat)) };
         }
 
         public static SearchQuery AllDocumentsYesterdayQuery()
         {
-            return new SearchQuery { Title = String.Format("All Documents {0} Yesterday", ">"), QueryText = String.Format("DateAccessed:{0}", DateTime.Now.AddDays(-1).ToString(Constants.IndexDateFormat)) };
+            return new SearchQuery { Title = String.Format("All Documents {0} Yesterday", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:{0}", DateTime.Now.AddDays(-1).ToString(Constants.IndexDateFormat)) };
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace EvroNo.Client.Helpers
         /// </summary>
         public static SearchQuery AllDocumentsThisWeekQuery()
         {
-            return new SearchQuery { Title = String.Format("All Documents {0} This Week", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.WeekStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now).ToString(Constants.IndexDateFormat)) };
+            return new SearchQuery { Title = String.Format("All Documents {0} This Week", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.WeekStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now).ToString(Constants.IndexDateFormat)) };
         }
 
         /// <summary>
@@ -47,12 +47,12 @@ namespace EvroNo.Client.Helpers
         /// </summary>
         public static SearchQuery AllDocumentsLastWeekQuery()
         {
-            return new SearchQuery { Title = String.Format("All Documents {0} Last Week", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.WeekStart(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat)) };
+            return new SearchQuery { Title = String.Format("All Documents {0} Last Week", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.WeekStart(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat)) };
         }
 
         public static SearchQuery AllDocumentsThisMonthQuery()
         {
-            return new SearchQuery { Title = String.Format("All Documents {0} This Month", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.MonthStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now).ToString(Constants.IndexDateFormat)) };
+            return new SearchQuery { Title = String.Format("All Documents {0} This Month", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.MonthStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now).ToString(Constants.IndexDateFormat)) };
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace EvroNo.Client.Helpers
         /// </summary>
         public static SearchQuery AllDocumentsLastMonthQuery()
         {
-            return new SearchQuery { Title = String.Format("All Documents {0} Last Month", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.MonthStart(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat)) };
+            return new SearchQuery { Title = String.Format("All Documents {0} Last Month", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}]", Helper.MonthStart(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat)) };
         }
 
         /// <summary>
@@ -75,32 +75,32 @@ namespace EvroNo.Client.Helpers
 
         public static SearchQuery MyDocumentsTodayQuery(Guid userId)
         {
-            return new SearchQuery { Title = String.Format("My Documents {0} Today", ">"), QueryText = String.Format("DateAccessed:{0} AND OwnerId:{1}", DateTime.Now.ToString(Constants.IndexDateFormat), userId) };
+            return new SearchQuery { Title = String.Format("My Documents {0} Today", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:{0} AND OwnerId:{1}", DateTime.Now.ToString(Constants.IndexDateFormat), userId) };
         }
 
         public static SearchQuery MyDocumentsYesterdayQuery(Guid userId)
         {
-            return new SearchQuery { Title = String.Format("My Documents {0} Yesterday", ">"), QueryText = String.Format("DateAccessed:{0} AND OwnerId:{1}", DateTime.Now.AddDays(-1).ToString(Constants.IndexDateFormat), userId) };
+            return new SearchQuery { Title = String.Format("My Documents {0} Yesterday", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:{0} AND OwnerId:{1}", DateTime.Now.AddDays(-1).ToString(Constants.IndexDateFormat), userId) };
         }
 
         public static SearchQuery MyDocumentsThisWeekQuery(Guid userId)
         {
-            return new SearchQuery { Title = String.Format("My Documents {0} This Week", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.WeekStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now).ToString(Constants.IndexDateFormat), userId) };
+            return new SearchQuery { Title = String.Format("My Documents {0} This Week", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.WeekStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now).ToString(Constants.IndexDateFormat), userId) };
         }
 
         public static SearchQuery MyDocumentsLastWeekQuery(Guid userId)
         {
-            return new SearchQuery { Title = String.Format("My Documents {0} Last Week", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.WeekStart(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat), userId) };
+            return new SearchQuery { Title = String.Format("My Documents {0} Last Week", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.WeekStart(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat), Helper.WeekEnd(DateTime.Now.AddDays(-7)).ToString(Constants.IndexDateFormat), userId) };
         }
 
         public static SearchQuery MyDocumentsThisMonthQuery(Guid userId)
         {
-            return new SearchQuery { Title = String.Format("My Documents {0} This Month", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.MonthStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now).ToString(Constants.IndexDateFormat), userId) };
+            return new SearchQuery { Title = String.Format("My Documents {0} This Month", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.MonthStart(DateTime.Now).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now).ToString(Constants.IndexDateFormat), userId) };
         }
 
         public static SearchQuery MyDocumentsLastMonthQuery(Guid userId)
         {
-            return new SearchQuery { Title = String.Format("My Documents {0} Last Month", ">"), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.MonthStart(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat), userId) };
+            return new SearchQuery { Title = String.Format("My Documents {0} Last Month", EvroNo.Client.Constants.BreadcrumbSeparator), QueryText = String.Format("DateAccessed:[{0} TO {1}] AND OwnerId:{2}", Helper.MonthStart(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat), Helper.MonthEnd(DateTime.Now.AddMonths(-1)).ToString(Constants.IndexDateFormat), userId) };
         }
     }
 }
