@@ -161,7 +161,7 @@ namespace EvroNo.Client.Helpers
                             else
                             {
                                 if (existingValue.DateTimeValue != null)
-                                    ((TagEditorDateTimeViewModel) newValueEditor).Value = (DateTime) ((DateTime) existingValue.DateTimeValue);
+                                    ((TagEditorDateTimeViewModel) newValueEditor).Value = (DateTime) existingValue.DateTimeValue;
                                 else
                                     ((TagEditorDateTimeViewModel) newValueEditor).Value = null;
                             }
