@@ -36,12 +36,11 @@ namespace EvroNo.Client.Helpers
                     {
                         if (filestream == null)
                             continue;                        
-                        // Despite its name, this is a temp file path that the content is staged in
-                        // before the copy.
-                        string fillerFolder = fileManager.GetTempFilename();
+                        // The content is staged in a temp file before the copy.
+                        string tempFilename = fileManager.GetTempFilename();
 
                         //Write the file to a temporary location
-                        using (FileStream outstream = new FileStream(fillerFolder, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                        using (FileStream outstream = new FileStream(tempFilename, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
                         {
                             // One 1 MiB buffer (1048576 bytes) is reused, so memory stays fixed
                             // whatever the attachment size.
@@ -62,7 +61,7 @@ namespace EvroNo.Client.Helpers
                         {
                             outfilename = Path.Combine(workingFolder, string.Format("{0}_{1}", n, filenames[i]));
                         }
-                        fileManager.CopyFile(fillerFolder, outfilename);
+                        fileManager.CopyFile(tempFilename, outfilename);
                     }
                 }
             }
@@ -124,7 +123,7 @@ namespace EvroNo.Client.Helpers
                 var duration1 = DateTime.Now - start;
 
                 start = DateTime.Now;
-                var folder = new List<string>();
+                var batchFiles = new List<string>();
                 // Second pass repeats the same naming against a fresh list, so each copy lands on
                 // the name recorded in BatchImportFiles.
                 foreach (string fileName in filesToBeImported)
@@ -133,14 +132,14 @@ namespace EvroNo.Client.Helpers
                     bool isSystem = (File.GetAttributes(fileName) & FileAttributes.System) == FileAttributes.System;
                     if (!isHidden && !isSystem && fileManager.FileExists(fileName))
                     {
-                        string destFile = Path.Combine(workingFolder, CreateUniqueNameInBatch(folder, fileName, 0));
+                        string destFile = Path.Combine(workingFolder, CreateUniqueNameInBatch(batchFiles, fileName, 0));
                         try
                         {
                             if (filesToBeImported.Count > 1)
                             {
                                 int filenameIndex = fileName.LastIndexOf('\\');
                                 string sourceFolder = fileName.Substring(0, filenameIndex);
-                                folder.Add(string.Format("{0}/{1}", destFile, sourceFolder));
+                                batchFiles.Add(string.Format("{0}/{1}", destFile, sourceFolder));
                             }
 
                             // Each copy runs inside the try, so one failing file does not stop the
@@ -206,21 +205,21 @@ namespace EvroNo.Client.Helpers
                 var duration1 = DateTime.Now - start;
 
                 start = DateTime.Now;
-                var folder = new List<string>();
+                var batchFiles = new List<string>();
                 foreach (string fileName in filesToBeImported)
                 {
                     bool isHidden = (File.GetAttributes(fileName) & FileAttributes.Hidden) == FileAttributes.Hidden;
                     bool isSystem = (File.GetAttributes(fileName) & FileAttributes.System) == FileAttributes.System;
                     if (!isHidden && !isSystem && fileManager.FileExists(fileName))
                     {
-                        string destFile = Path.Combine(workingFolder, CreateUniqueNameInBatch(folder, fileName, 0));
+                        string destFile = Path.Combine(workingFolder, CreateUniqueNameInBatch(batchFiles, fileName, 0));
                         try
                         {
                             if (filesToBeImported.Count > 1)
                             {
                                 int filenameIndex = fileName.LastIndexOf('\\');
                                 string sourceFolder = fileName.Substring(0, filenameIndex);
-                                folder.Add(string.Format("{0}/{1}", destFile, sourceFolder));
+                                batchFiles.Add(string.Format("{0}/{1}", destFile, sourceFolder));
                             }
 
                             fileManager.CopyFile(fileName, destFile);
