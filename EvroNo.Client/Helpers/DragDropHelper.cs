@@ -42,9 +42,9 @@ namespace EvroNo.Client.Helpers
                         //Write the file to a temporary location
                         using (FileStream outstream = new FileStream(tempFilename, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
                         {
-                            // One 1 MiB buffer (1048576 bytes) is reused, so memory stays fixed
+                            // One MegaByte buffer (1048576 bytes) is reused, so memory stays fixed
                             // whatever the attachment size.
-                            byte[] buf = new byte[1048576];
+                            byte[] buf = new byte[EvroNo.Common.Constants.MegaByte];
                             int written = filestream.Read(buf, 0, buf.Length);
                             while (written > 0)
                             {
