@@ -17,12 +17,12 @@ namespace EvroNo.Client.Helpers
         public static BitmapSource ConvertIconToBitmapSource(System.Drawing.Icon icon)
 		{
 			Bitmap bitmap = icon.ToBitmap();
-			IntPtr hICon = bitmap.GetHbitmap();
+			IntPtr hBitmap = bitmap.GetHbitmap();
 			bitmap.Dispose();
 			BitmapSizeOptions options = BitmapSizeOptions.FromEmptyOptions();
-			BitmapSource result = Imaging.CreateBitmapSourceFromHBitmap(hICon, IntPtr.Zero, System.Windows.Int32Rect.Empty, options);
+			BitmapSource result = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, options);
 			// The bitmap source holds its own copy of the pixels, so the GDI bitmap is deleted.
-			DeleteObject(hICon);
+			DeleteObject(hBitmap);
 			// Freezing makes the image read-only, so it can be used from threads other than the
 			// one that created it.
 			result.Freeze();
