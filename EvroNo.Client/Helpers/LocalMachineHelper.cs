@@ -35,11 +35,11 @@ namespace EvroNo.Client.Helpers
 
 	                var ntName = currentWindowsUser.Name;
                     currentWindowsUser.Dispose();
-                    var letterIndex = ntName.IndexOf("\\");
+                    var backslashIndex = ntName.IndexOf("\\");
 
                     // Drops any "DOMAIN\" prefix, then splits the account name with
                     // SplitCamelCase.
-                    return letterIndex == -1 ? ntName.SplitCamelCase() : ntName.Substring(letterIndex + 1).SplitCamelCase();
+                    return backslashIndex == -1 ? ntName.SplitCamelCase() : ntName.Substring(backslashIndex + 1).SplitCamelCase();
                 }
 
                 return fullUserName;
