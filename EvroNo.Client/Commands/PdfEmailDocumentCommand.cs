@@ -113,27 +113,27 @@ namespace EvroNo.Client.Commands
 						List<string> updatedAttachments = new List<string>();
 			
 
-						foreach (string _attachment in _attachments)
+						foreach (string attachment in _attachments)
 						{
 							var printer = new Bullzip.PdfWriter.PdfSettings();
-							var sourceFile = _attachment;
+							var sourceFile = attachment;
 							var printerName = "Bullzip PDF Printer";
 
 							printer.PrinterName = printerName;
 			
 							// Only the text after the last dot is compared, ignoring case, so
 							// "a.PDF" is attached unchanged.
-							if (!(_attachment.Substring(_attachment.LastIndexOf('.') + 1).ToLower() == "pdf"))
+							if (!(attachment.Substring(attachment.LastIndexOf('.') + 1).ToLower() == "pdf"))
 							{
 								// "C:\w\report.docx" gives "report.pdf"; a name with no extension
 								// gives "report.pdf" from "C:\w\report".
-								var fileName = String.Format("{0}.pdf", System.IO.Path.GetFileNameWithoutExtension(_attachment));
+								var fileName = String.Format("{0}.pdf", System.IO.Path.GetFileNameWithoutExtension(attachment));
 								// When an earlier file of this mail already took that PDF, e.g.
 								// "report.docx" and "Report.xlsx", the extension is kept, giving
 								// "Report.xlsx.pdf", so one PDF does not overwrite the other.
 								if (updatedAttachments.Exists(a => String.Equals(System.IO.Path.GetFileName(a), fileName, StringComparison.OrdinalIgnoreCase)))
 								{
-									fileName = String.Format("{0}.pdf", System.IO.Path.GetFileName(_attachment));
+									fileName = String.Format("{0}.pdf", System.IO.Path.GetFileName(attachment));
 								}
 								// The settings are written to the user registry before printing,
 								// so the printer can run without prompts and write into the temp
@@ -173,7 +173,7 @@ namespace EvroNo.Client.Commands
 							}
 							else
 							{
-								updatedAttachments.Add(_attachment);
+								updatedAttachments.Add(attachment);
 
 							}
 						}

@@ -103,9 +103,9 @@ namespace EvroNo.Client.Commands
         {
             try
             {
-                foreach (string _printDocument in _printDocuments)
+                foreach (string printDocument in _printDocuments)
                 {
-                    if (_printDocument != null)
+                    if (printDocument != null)
                     {                        
                         ProcessStartInfo info = new ProcessStartInfo();
                         info.UseShellExecute = true;
@@ -114,7 +114,7 @@ namespace EvroNo.Client.Commands
                         // and tells the user.
                         info.Verb = "Print";
 
-                        info.FileName = _printDocument;
+                        info.FileName = printDocument;
 
                         info.CreateNoWindow = true;
                         info.WindowStyle = ProcessWindowStyle.Hidden;

@@ -103,10 +103,10 @@ namespace EvroNo.Client.Commands
 		{
 			try
 			{
-				foreach (string _printDocument in _printDocuments)
+				foreach (string printDocument in _printDocuments)
 				{
 
-					if (_printDocument != null)
+					if (printDocument != null)
 					{
 
 						ProcessStartInfo info = new ProcessStartInfo();						
@@ -118,7 +118,7 @@ namespace EvroNo.Client.Commands
 						// quoted string.
 						info.Arguments = "\"" + (_applicationData.User.PdfPrinter ?? "").Replace("\"", "") + "\"";
 
-						info.FileName = _printDocument;
+						info.FileName = printDocument;
 
 						info.CreateNoWindow = true;
 						info.WindowStyle = ProcessWindowStyle.Hidden;
