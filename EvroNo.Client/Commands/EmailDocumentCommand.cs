@@ -134,9 +134,8 @@ namespace EvroNo.Client.Commands
 
                 outlookMailItem.Application.ActiveWindow();
 
-                dynamic mailItem = outlookMailItem;
                 // Display(true) is modal and blocks until the mail window closes.
-                mailItem.Display(true);
+                outlookMailItem.Display(true);
             }
             catch (System.Exception ex)
             {

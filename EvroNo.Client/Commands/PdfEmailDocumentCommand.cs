@@ -195,8 +195,7 @@ namespace EvroNo.Client.Commands
 
 				outlookMailItem.Application.ActiveWindow();
 
-				dynamic mailItem = outlookMailItem;
-				mailItem.Display(true);
+				outlookMailItem.Display(true);
 
 			}
 			catch (System.Exception ex)
