@@ -66,12 +66,12 @@ namespace EvroNo.Client.Views
         {
             foreach (var item in columns)
             {
-                GridViewColumn c;
+                GridViewColumn column;
                 // Only the exact type "Image" gets an image column; every other value, including
                 // null, becomes a data column.
                 if (item.ColumnType == "Image")
                 {
-                    c = new GridViewImageColumn
+                    column = new GridViewImageColumn
                         {
                             UniqueName = item.Name,
                             Header = item.HeaderText,
@@ -87,7 +87,7 @@ namespace EvroNo.Client.Views
                 }
                 else 
                 {
-                    c = new GridViewDataColumn
+                    column = new GridViewDataColumn
                         {
                             UniqueName = item.Name,
                             Header = item.HeaderText,
@@ -101,13 +101,13 @@ namespace EvroNo.Client.Views
                 // Left or any other alignment keeps the column's default text alignment.
                 if (item.Alignment == Alignment.Center)
                 {
-                    c.TextAlignment = System.Windows.TextAlignment.Center;
+                    column.TextAlignment = System.Windows.TextAlignment.Center;
                 }
                 else if (item.Alignment == Alignment.Right)
                 {
-                    c.TextAlignment = System.Windows.TextAlignment.Right;
+                    column.TextAlignment = System.Windows.TextAlignment.Right;
                 }
-                this.Grid.Columns.Add(c);
+                this.Grid.Columns.Add(column);
             }
         }
 
