@@ -67,9 +67,9 @@ namespace EvroNo.Client.Views
             foreach (var item in columns)
             {
                 GridViewColumn column;
-                // Only the exact type "Image" gets an image column; every other value, including
-                // null, becomes a data column.
-                if (item.ColumnType == "Image")
+                // Only the exact type ColumnTypeImage gets an image column; every other value,
+                // including null, becomes a data column.
+                if (item.ColumnType == Constants.ColumnTypeImage)
                 {
                     column = new GridViewImageColumn
                         {
@@ -115,7 +115,7 @@ namespace EvroNo.Client.Views
         {
             // FileTypeImage is left out of the saved order, so moving it never changes the stored
             // list; the rest are joined by display position, e.g. "Name,Date,Size".
-            var columnOrder = this.Grid.Columns.Where(c => c.UniqueName != "FileTypeImage").OrderBy(c => c.DisplayIndex).Select(c => c.UniqueName);
+            var columnOrder = this.Grid.Columns.Where(c => c.UniqueName != Constants.ColumnNameFileTypeImage).OrderBy(c => c.DisplayIndex).Select(c => c.UniqueName);
             if (DataContext is DocumentsViewModel)
             {
                 (DataContext as DocumentsViewModel).OnColumnsReOrdered(string.Join(",", columnOrder.ToArray()));
