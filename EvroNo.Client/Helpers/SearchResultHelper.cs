@@ -44,28 +44,28 @@ namespace EvroNo.Client.Helpers
             {
                 switch (resultColumn.Name)
                 {
-                    case "SizeOnDisk": // Size on disk is a special fixed column
+                    case Constants.ColumnNameSizeOnDisk: // Size on disk is a special fixed column
                         CreateProperty(typeBuilder, resultColumn.Name, typeof(long)); 
                         break;
-                    case "DateAccessed":
-                    case "DateCreated":
-                    case "DateUploaded":
+                    case Constants.ColumnNameDateAccessed:
+                    case Constants.ColumnNameDateCreated:
+                    case Constants.ColumnNameDateUploaded:
                         CreateProperty(typeBuilder, resultColumn.Name, typeof(DateTime)); 
                         break;
-                    case "Title":
-                    case "OwnerName":
-                    case "CabinetName":
-                    case "CabinetSubPath":
+                    case Constants.ColumnNameTitle:
+                    case Constants.ColumnNameOwnerName:
+                    case Constants.ColumnNameCabinetName:
+                    case Constants.ColumnNameCabinetSubPath:
                         // Whitespace is stripped because a column name containing spaces cannot be
                         // a property name.
                         CreateProperty(typeBuilder, Helper.RemoveWhitespace(resultColumn.Name), typeof(string)); 
                         break;
-                    case "Document Id":
-                    case "ServerFilename":
-                    case "OriginalFilename":
+                    case Constants.ColumnNameDocumentId:
+                    case Constants.ColumnNameServerFilename:
+                    case Constants.ColumnNameOriginalFilename:
                     // These fixed columns are already properties on SearchResultRowBase, so no
                     // property is generated for them.
-                    case "DateModified":
+                    case Constants.ColumnNameDateModified:
                         // ignore, fixed columns
                         break;
                     default:
