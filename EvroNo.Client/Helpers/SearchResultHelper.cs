@@ -114,12 +114,12 @@ namespace EvroNo.Client.Helpers
             FieldBuilder fieldBuilder = typeBuilder.DefineField("_" + propertyName, propertyType, FieldAttributes.Private);
             PropertyBuilder propertyBuilder = typeBuilder.DefineProperty(propertyName, PropertyAttributes.None, propertyType, new[] { propertyType });
 
-            MethodBuilder getter = typeBuilder.DefineMethod("get_value", MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.HideBySig, propertyType, Type.EmptyTypes);
+            MethodBuilder getter = typeBuilder.DefineMethod("get_value", MethodAttributes.Public | MethodAttributes.HideBySig, propertyType, Type.EmptyTypes);
             ILGenerator getIL = getter.GetILGenerator();
             getIL.Emit(OpCodes.Ldarg_0);
             getIL.Emit(OpCodes.Ldfld, fieldBuilder);
             getIL.Emit(OpCodes.Ret);
-            MethodBuilder setter = typeBuilder.DefineMethod("set_value", MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.HideBySig, null, new[] { propertyType });
+            MethodBuilder setter = typeBuilder.DefineMethod("set_value", MethodAttributes.Public | MethodAttributes.HideBySig, null, new[] { propertyType });
             ILGenerator setIL = setter.GetILGenerator();
             setIL.Emit(OpCodes.Ldarg_0);
             setIL.Emit(OpCodes.Ldarg_1);
