@@ -532,12 +532,12 @@ namespace EvroNo.Client.ViewModels
 
     private void RefreshUsersPermissions()
     {
-      _selectionPermission.Read = UserHasFlagOnSelectedSocuments(DocumentFlags.Read);
-      _selectionPermission.Write = UserHasFlagOnSelectedSocuments(DocumentFlags.Write);
-      _selectionPermission.Delete = UserHasFlagOnSelectedSocuments(DocumentFlags.Delete);
+      _selectionPermission.Read = UserHasFlagOnSelectedDocuments(DocumentFlags.Read);
+      _selectionPermission.Write = UserHasFlagOnSelectedDocuments(DocumentFlags.Write);
+      _selectionPermission.Delete = UserHasFlagOnSelectedDocuments(DocumentFlags.Delete);
     }
 
-    public bool UserHasFlagOnSelectedSocuments(DocumentFlags flag)
+    public bool UserHasFlagOnSelectedDocuments(DocumentFlags flag)
     {
       // All returns true for an empty selection. The Can* properties therefore also require a
       // non-empty selection.
