@@ -65,7 +65,7 @@ namespace EvroNo.Client.ViewModels
             {
                 // Counting happens before the first DoNextAdd so that the progress report shows
                 // correct totals from the start.
-                CalulateBatchFilesToProcess();
+                CalculateBatchFilesToProcess();
                 DoNextAdd(localData.BatchImportFiles.First());
             }
             else
@@ -117,7 +117,7 @@ namespace EvroNo.Client.ViewModels
         /// again later counts twice. For example, entries in folders A, A, B, A give 4 files and 3
         /// folders.
         /// </summary>
-        private void CalulateBatchFilesToProcess()
+        private void CalculateBatchFilesToProcess()
         {
             _batchNoFilesToProcess = 0;
             _batchNoFoldersToProcess = 0;
