@@ -73,14 +73,14 @@ namespace EvroNo.Client.ViewModels
         /// </summary>
         public double Percentage
         {
-            get { return TotalBytes == 0 ? 0 : BytesTransfered / TotalBytes; }
+            get { return TotalBytes == 0 ? 0 : BytesTransferred / TotalBytes; }
         }
 
-        private double _bytesTransfered;
-        public double BytesTransfered
+        private double _bytesTransferred;
+        public double BytesTransferred
         {
-            get { return _bytesTransfered; }
-            private set { UpdateProperty(ref _bytesTransfered, value, "BytesTransfered"); }
+            get { return _bytesTransferred; }
+            private set { UpdateProperty(ref _bytesTransferred, value, "BytesTransferred"); }
         }
 
         public void Download(IEnumerable<Guid> documentIds, Action onSuccess)
@@ -205,11 +205,11 @@ namespace EvroNo.Client.ViewModels
                     }
                     var documentInformation = infoResult.ReturnValue;
                     Filename = documentInformation.Document.ServerFileName;
-                    BytesTransfered = 0;
+                    BytesTransferred = 0;
                     TotalBytes = documentInformation.Document.Size;
                     // Shows the starting zero-byte progress before any data arrives.
-                    ProgressText = string.Format("{0:N0}/{1:N0} bytes ({2:P0})", BytesTransfered, TotalBytes, Percentage);
-                    BytesTransfered = 0;
+                    ProgressText = string.Format("{0:N0}/{1:N0} bytes ({2:P0})", BytesTransferred, TotalBytes, Percentage);
+                    BytesTransferred = 0;
 
                     if (!_fileManager.SaveDocument(_tempInformationPath, documentInformation))
                     {
@@ -238,8 +238,8 @@ namespace EvroNo.Client.ViewModels
                         _fileManager.AppendFile(_tempDocumentPath, downloadResult.ReturnValue);
                         offset += download;
 
-                        BytesTransfered += download;
-                        ProgressText = string.Format("Downloaded {0:N0} of {1:N0} bytes ({2:P0})", BytesTransfered, TotalBytes, Percentage);
+                        BytesTransferred += download;
+                        ProgressText = string.Format("Downloaded {0:N0} of {1:N0} bytes ({2:P0})", BytesTransferred, TotalBytes, Percentage);
 
                         // A block shorter than the requested size marks the end, saving one extra
                         // empty request.
@@ -348,10 +348,10 @@ namespace EvroNo.Client.ViewModels
                         documentInformation.Document.SizeOnDisk = _fileManager.GetFileSizeOnDisk(filename);
 
                         Filename = Path.GetFileName(filename);
-                        BytesTransfered = 0;
+                        BytesTransferred = 0;
                         TotalBytes = documentInformation.Document.Size;
-                        ProgressText = string.Format("{0:N0}/{1:N0} bytes ({2:P0})", BytesTransfered, TotalBytes, Percentage);
-                        BytesTransfered = 0;
+                        ProgressText = string.Format("{0:N0}/{1:N0} bytes ({2:P0})", BytesTransferred, TotalBytes, Percentage);
+                        BytesTransferred = 0;
 
                         var beginResult = _apiService.DocumentUploadBegin(_applicationData.SessionId, documentInformation);
                         if (!beginResult.WasSuccessful)
@@ -385,8 +385,8 @@ namespace EvroNo.Client.ViewModels
                                 {
                                     throw new EvroNoException("Failed to upload data: " + uploadResult.Message);
                                 }
-                                BytesTransfered += length;
-                                ProgressText = string.Format("Uploaded {0:N0} of {1:N0} bytes ({2:P0})", BytesTransfered, TotalBytes, Percentage);
+                                BytesTransferred += length;
+                                ProgressText = string.Format("Uploaded {0:N0} of {1:N0} bytes ({2:P0})", BytesTransferred, TotalBytes, Percentage);
 
                                 // A short read is treated as end of file; a full-size final block
                                 // ends on the next read returning 0.
