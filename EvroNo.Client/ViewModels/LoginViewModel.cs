@@ -13,7 +13,7 @@ namespace EvroNo.Client.ViewModels
     {
         #region Fields
         private readonly ILocalData _localData;
-        private readonly IWindowService _windowservice;
+        private readonly IWindowService _windowService;
         private int _attempts;
         #endregion
 
@@ -21,7 +21,7 @@ namespace EvroNo.Client.ViewModels
         public LoginViewModel(ILocalData localData,IWindowService windowService)
         {
             _localData = localData;
-            _windowservice = windowService;
+            _windowService = windowService;
 
             _localData.Load();
             // A saved last server is preferred; the first known server is used only when none was
@@ -112,11 +112,11 @@ namespace EvroNo.Client.ViewModels
                 result.Message == ErrorMessages.InvalidUserIdAndPassword ||
                 result.Message == ErrorMessages.MaximumConcurrentUsersReached)
             {
-                _windowservice.ShowMessage(result.Message, Title, GenericMessageBoxButton.Ok,GenericMessageBoxIcon.Error);
+                _windowService.ShowMessage(result.Message, Title, GenericMessageBoxButton.Ok,GenericMessageBoxIcon.Error);
             }
             else
             {
-                _windowservice.ShowMessage(ErrorMessages.ConnectionFailed, Title, GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
+                _windowService.ShowMessage(ErrorMessages.ConnectionFailed, Title, GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
             }
             // After the third failed attempt the window closes with false.
             if (++_attempts == 3)
