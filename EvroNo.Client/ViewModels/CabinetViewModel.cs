@@ -44,7 +44,7 @@ namespace EvroNo.Client.ViewModels
 			_conditionOperators = new[] { "=", "<>", ">", "<", ">=", "<=", "Contains", "In" };
 			_storageSizes = new[] { "MB", "GB", "TB" };
 
-			DisplayName = string.Format("Setup {0} Cabinets {0} {1}", ">", cabinet.CabinetName);
+			DisplayName = string.Format("Setup {0} Cabinets {0} {1}", Client.Constants.BreadcrumbSeparator, cabinet.CabinetName);
 			ImageUrl = "/Images/Medium/cabinet.png";
 
 			AddCancelToolbarItem();

@@ -32,7 +32,7 @@ namespace EvroNo.Client.ViewModels
 			this._applicationData = applicationData;
 			this._windowService = windowService;
 			this._apiService = apiService;
-			DisplayName = string.Format("Setup {0} Cabinets", ">");
+			DisplayName = string.Format("Setup {0} Cabinets", Constants.BreadcrumbSeparator);
 			ImageUrl = "/Images/Medium/cabinet.png";
 
 			// Rebuild Index is only enabled while a row is selected; RebuildIndex still checks

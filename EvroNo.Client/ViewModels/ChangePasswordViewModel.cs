@@ -29,7 +29,7 @@ namespace EvroNo.Client.ViewModels
 
 			_userId = _applicationData.User.UserId;
 
-			DisplayName = string.Format("Setup {0} Change Password", ">");
+			DisplayName = string.Format("Setup {0} Change Password", Constants.BreadcrumbSeparator);
 			ImageUrl = "/Images/Medium/Lock.png";
 		}
 

@@ -34,7 +34,7 @@ namespace EvroNo.Client.ViewModels
 		{
 			_applicationData = applicationData;
 			_apiService = apiService;
-			DisplayName = string.Format("Setup {0} Choose Columns", ">");
+			DisplayName = string.Format("Setup {0} Choose Columns", Client.Constants.BreadcrumbSeparator);
 			ImageUrl = "/Images/Medium/Column.png";
 
 			AddColumnCommand = new RelayCommand(AddColumn, CanAddColumn);

@@ -360,7 +360,7 @@ namespace EvroNo.Client.ViewModels
 
             var query = new SearchQuery
             {
-                Title = string.Format("Documents {0} {1}", ">",queryText),
+                Title = string.Format("Documents {0} {1}", Client.Constants.BreadcrumbSeparator,queryText),
                 QueryText = queryText
             };
             PerformSearch(query);

@@ -35,7 +35,7 @@ namespace EvroNo.Client.ViewModels
             _applicationData = applicationData;
             _apiService = apiService;
             _windowService = windowService;
-            DisplayName = string.Format("Setup {0} Tags {0} {1}", ">", metadataField.MetadataFieldName);
+            DisplayName = string.Format("Setup {0} Tags {0} {1}", Client.Constants.BreadcrumbSeparator, metadataField.MetadataFieldName);
             ImageUrl = "/Images/Medium/tag.png";
 
             #region  Add Toolbar items

@@ -31,7 +31,7 @@ namespace EvroNo.Client.ViewModels
 
             _apiService = apiService;
 
-            DisplayName = string.Format("Setup {0} Tags", ">");
+            DisplayName = string.Format("Setup {0} Tags", Constants.BreadcrumbSeparator);
             ImageUrl = "/Images/Medium/tag.png";
         }
 

@@ -25,7 +25,7 @@ namespace EvroNo.Client.ViewModels
             // Refresh runs before any property is read, because every getter dereferences
             // _serverConfiguration.
             Refresh();
-            DisplayName = string.Format("Setup {0} Server", ">");
+            DisplayName = string.Format("Setup {0} Server", Constants.BreadcrumbSeparator);
             ImageUrl = "/Images/Medium/server.png";
         }
 

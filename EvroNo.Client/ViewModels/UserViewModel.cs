@@ -26,7 +26,7 @@ namespace EvroNo.Client.ViewModels
             this._windowService = windowService;
             this._user = user;
 
-            DisplayName = string.Format("Setup {0} Users {0} {1}", ">", user.FullName);
+            DisplayName = string.Format("Setup {0} Users {0} {1}", Constants.BreadcrumbSeparator, user.FullName);
             ImageUrl = "/Images/Medium/user.png";
             AddCancelToolbarItem();
         }

@@ -24,7 +24,7 @@ namespace EvroNo.Client.ViewModels
             this._windowService = windowService;
             this._apiService = apiService;
 
-            DisplayName = string.Format("Setup {0} Users", ">");
+            DisplayName = string.Format("Setup {0} Users", Constants.BreadcrumbSeparator);
             ImageUrl = "/Images/Medium/user.png";
         }
 
