@@ -93,14 +93,14 @@ namespace EvroNo.Client.ViewModels
 
             _commands = new Dictionary<string, ICommand>
             {
-                { "Restore", new RelayCommand(fn => RestoreWindowPosition())},
-                { "Exit", new RelayCommand(fn => OnClose(true))},                
-                { "Copy", null },
-                { "Paste", null },
-                { "ShowAboutDialog", App.Kernal.Get<ShowAboutCommand>() },
-                { "OpenFile", App.Kernal.Get<ShellOutCommand>() },
-                { "ShowPage", new RelayCommand(fn => ShowPage((PageViewModel)fn)) },
-                { "PerformSearch", new RelayCommand( fn =>{ SearchText = string.Empty; PerformSearch((SearchQuery)fn);}) }
+                { Client.Constants.CommandRestore, new RelayCommand(fn => RestoreWindowPosition())},
+                { Client.Constants.CommandExit, new RelayCommand(fn => OnClose(true))},                
+                { Client.Constants.CommandCopy, null },
+                { Client.Constants.CommandPaste, null },
+                { Client.Constants.CommandShowAboutDialog, App.Kernal.Get<ShowAboutCommand>() },
+                { Client.Constants.CommandOpenFile, App.Kernal.Get<ShellOutCommand>() },
+                { Client.Constants.CommandShowPage, new RelayCommand(fn => ShowPage((PageViewModel)fn)) },
+                { Client.Constants.CommandPerformSearch, new RelayCommand( fn =>{ SearchText = string.Empty; PerformSearch((SearchQuery)fn);}) }
             };
 
             SearchCommand = new RelayCommand(fn => PerformSearch(SearchText));
@@ -340,12 +340,12 @@ namespace EvroNo.Client.ViewModels
 
         public ICommand TaskbarLeftClickCommand
         {
-            get { return _commands["Restore"]; }
+            get { return _commands[Client.Constants.CommandRestore]; }
         }
 
         public ICommand TaskbarDoubleClickCommand
         {
-            get { return _commands["Restore"]; }
+            get { return _commands[Client.Constants.CommandRestore]; }
         }
 
         #region Methods
