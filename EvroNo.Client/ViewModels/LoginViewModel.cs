@@ -119,7 +119,7 @@ namespace EvroNo.Client.ViewModels
                 _windowService.ShowMessage(ErrorMessages.ConnectionFailed, Title, GenericMessageBoxButton.Ok, GenericMessageBoxIcon.Error);
             }
             // After the third failed attempt the window closes with false.
-            if (++_attempts == 3)
+            if (++_attempts == Client.Constants.MaxLoginAttempts)
                 OnClose(false);
         }
 

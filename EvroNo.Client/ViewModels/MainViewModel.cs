@@ -583,7 +583,7 @@ namespace EvroNo.Client.ViewModels
             var currentCount = 0;
             while (!worker.CancellationPending)
             {
-                Thread.Sleep(500);
+                Thread.Sleep(Client.Constants.BackgroundTasksSleep);
 
                 // The poll timer resets only after a successful poll, so a failed poll is retried
                 // on the next pass.

@@ -32,7 +32,7 @@ namespace EvroNo.Client.ViewModels
             CancelCommand = new RelayCommand(fn => { CancelTask(); });
             // Ticks run on the dispatcher thread, so each status call blocks the UI for its
             // duration.
-            _timer = new DispatcherTimer {Interval = System.TimeSpan.FromMilliseconds(1000)};
+            _timer = new DispatcherTimer {Interval = System.TimeSpan.FromMilliseconds(Constants.TaskProgressInterval)};
             _timer.Tick += TimerTick;
         }
 
