@@ -193,19 +193,19 @@ namespace EvroNo.Client.ViewModels
 
 			// Picks the largest unit the size reaches and rounds down, e.g. 1610612736 bytes (1.5
 			// GB) shows as 1 GB; Save keeps the exact stored size unless the shown size is changed.
-			if (cabinet.MaximumSize >= 1099511627776L) // TB
+			if (cabinet.MaximumSize >= Constants.TeraByte) // TB
 			{
-				MaximumSize = (int)(cabinet.MaximumSize / 1099511627776L);
+				MaximumSize = (int)(cabinet.MaximumSize / Constants.TeraByte);
 				StorageSize = "TB";
 			}
-			else if (cabinet.MaximumSize >= 1073741824L)// GB
+			else if (cabinet.MaximumSize >= Constants.GigaByte)// GB
 			{
-				MaximumSize = (int)(cabinet.MaximumSize / 1073741824L);
+				MaximumSize = (int)(cabinet.MaximumSize / Constants.GigaByte);
 				StorageSize = "GB";
 			}
 			else
 			{
-				MaximumSize = (int)(cabinet.MaximumSize / 1048576L);
+				MaximumSize = (int)(cabinet.MaximumSize / Constants.MegaByte);
 				StorageSize = "MB";
 			}
 		}
@@ -238,13 +238,13 @@ namespace EvroNo.Client.ViewModels
 				case "TB":
 					// The cast to long comes first so the multiply does not overflow int; for
 					// example 2 TB is 2199023255552 bytes.
-					if (MaximumSize != _cabinet.MaximumSize / 1099511627776) _cabinet.MaximumSize = (long)MaximumSize * 1099511627776;
+					if (MaximumSize != _cabinet.MaximumSize / Constants.TeraByte) _cabinet.MaximumSize = (long)MaximumSize * Constants.TeraByte;
 					break;
 				case "GB":
-					if (MaximumSize != _cabinet.MaximumSize / 1073741824) _cabinet.MaximumSize = (long)MaximumSize * 1073741824;
+					if (MaximumSize != _cabinet.MaximumSize / Constants.GigaByte) _cabinet.MaximumSize = (long)MaximumSize * Constants.GigaByte;
 					break;
 				default:
-					if (MaximumSize != _cabinet.MaximumSize / 1048576) _cabinet.MaximumSize = (long)MaximumSize * 1048576;
+					if (MaximumSize != _cabinet.MaximumSize / Constants.MegaByte) _cabinet.MaximumSize = (long)MaximumSize * Constants.MegaByte;
 					break;
 			}
 
