@@ -474,7 +474,7 @@ namespace EvroNo.Client.ViewModels
                         if (string.IsNullOrWhiteSpace(Location))
                             return ErrorMessages.LocationRequired;
                         // Location is limited to 255 characters.
-                        if (Location.Length > 255)
+                        if (Location.Length > Constants.MaximumLocationLength)
                             return ErrorMessages.LocationTooLong;
                         break;
                     default:
