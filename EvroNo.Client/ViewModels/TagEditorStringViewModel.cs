@@ -3,6 +3,8 @@ using System.Windows;
 
 namespace EvroNo.Client.ViewModels
 {
+    using Constants = EvroNo.Common.Constants;
+
     public class TagEditorStringViewModel : TagEditorViewModel
     {
         private string _value;
@@ -30,21 +32,21 @@ namespace EvroNo.Client.ViewModels
         {
             get
             {
-                int minimumLines = MaximumLength / 100;
-                return minimumLines > 5 ? 5 : minimumLines;
+                int minimumLines = MaximumLength / Constants.MaximumSingleLineTextBoxLength;
+                return minimumLines > Constants.MinimumVisibleTextLines ? Constants.MinimumVisibleTextLines : minimumLines;
             }
         }
 
         public int MaximumLines
         {
-            get { return 10; }
+            get { return Constants.MaximumVisibleTextLines; }
         }
 
         public TextWrapping TextWrapping
         {
             get
             {
-                int minimumLines = MaximumLength / 100;
+                int minimumLines = MaximumLength / Constants.MaximumSingleLineTextBoxLength;
                 return minimumLines <= 1 ? TextWrapping.NoWrap : TextWrapping.Wrap;
             }
         }
@@ -56,7 +58,7 @@ namespace EvroNo.Client.ViewModels
         {
             get
             {
-                int minimumLines = MaximumLength / 100;
+                int minimumLines = MaximumLength / Constants.MaximumSingleLineTextBoxLength;
                 return minimumLines <= 1 ? false : true;
             }
         }
