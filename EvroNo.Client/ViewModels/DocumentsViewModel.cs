@@ -559,7 +559,7 @@ namespace EvroNo.Client.ViewModels
 
       foreach (var column in columns)
       {
-        if ((column.Name == "SizeOnDisk") || (column.Name == "Size"))
+        if ((column.Name == Constants.ColumnNameSizeOnDisk) || (column.Name == Constants.ColumnNameSize))
         {
           column.DataFormatString = "{0:N0}";
           column.Alignment = Alignment.Right;
