@@ -660,7 +660,7 @@ namespace EvroNo.Client.ViewModels
         {
           // Copies in 1 MiB chunks until Read returns 0. Only numRead bytes are written, because
           // the last chunk is usually partial.
-          var buffer = new byte[1048576];
+          var buffer = new byte[Constants.MegaByte];
           var numRead = stream.Read(buffer, 0, buffer.Length);
           while (numRead > 0)
           {
