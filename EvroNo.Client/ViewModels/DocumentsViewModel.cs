@@ -718,8 +718,7 @@ namespace EvroNo.Client.ViewModels
       var dataLength = -1;
       while (dataLength != 0)
       {
-        var transferOffset = fileOffset;
-        var transferResult = _apiService.DocumentDownloadData(_applicationData.SessionId, transferOffset, Constants.FileTransferBlockSize);
+        var transferResult = _apiService.DocumentDownloadData(_applicationData.SessionId, fileOffset, Constants.FileTransferBlockSize);
         if (!transferResult.WasSuccessful) throw new EvroNoException("Failed to download data: " + transferResult.Message);
 
         dataLength = transferResult.ReturnValue.Length;

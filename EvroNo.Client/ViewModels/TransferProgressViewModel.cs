@@ -228,8 +228,7 @@ namespace EvroNo.Client.ViewModels
                     // block, or cancellation is requested.
                     while (download != 0 && !worker.CancellationPending)
                     {
-                        int currentOffset = offset;
-                        var downloadResult = _apiService.DocumentDownloadData(_applicationData.SessionId, currentOffset, Constants.FileTransferBlockSize);
+                        var downloadResult = _apiService.DocumentDownloadData(_applicationData.SessionId, offset, Constants.FileTransferBlockSize);
                         if (!downloadResult.WasSuccessful)
                         {
                             throw new EvroNoException("Failed to download data: " + downloadResult.Message);
