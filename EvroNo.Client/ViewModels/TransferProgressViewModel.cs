@@ -242,7 +242,7 @@ namespace EvroNo.Client.ViewModels
 
                         // A block shorter than the requested size marks the end, saving one extra
                         // empty request.
-                        if (download < (int) Constants.FileTransferBlockSize) break;
+                        if (download < Constants.FileTransferBlockSize) break;
                     }
 
                     // End is always called, even after cancellation, and by the catch below after a
