@@ -38,14 +38,14 @@ namespace EvroNo.Client.ViewModels
             if (users == null)
                 return;
 
-            var module = new ObservableCollection<PageViewModel>();
+            var items = new ObservableCollection<PageViewModel>();
             foreach (var user in users)
             {
                 var userViewModel = App.Kernal.Get<UserViewModel>(new ConstructorArgument("user", user));
-                module.Add(userViewModel);
+                items.Add(userViewModel);
             }
 
-            Items = module;
+            Items = items;
         }
 
         public override void AddItem()
