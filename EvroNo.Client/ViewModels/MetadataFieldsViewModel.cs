@@ -52,8 +52,8 @@ namespace EvroNo.Client.ViewModels
             var items = new ObservableCollection<PageViewModel>();
             foreach (MetadataField result in results)
             {
-                var permission = App.Kernal.Get<MetadataFieldViewModel>(new ConstructorArgument("metadataField", result));
-                items.Add(permission);
+                var fieldViewModel = App.Kernal.Get<MetadataFieldViewModel>(new ConstructorArgument("metadataField", result));
+                items.Add(fieldViewModel);
             }
 
             Items = items;
