@@ -103,12 +103,12 @@ namespace EvroNo.Client.ViewModels
 
 		private void RebuildIndex()
 		{
-			GenericMessageBoxResult deleteCabinetResult = _windowService.ShowMessage("Rebuilding an Index will prevent users from searching, adding documents and modifying documents that belong to this Cabinet.\n\nAre you sure you wish to continue?",
+			GenericMessageBoxResult rebuildIndexResult = _windowService.ShowMessage("Rebuilding an Index will prevent users from searching, adding documents and modifying documents that belong to this Cabinet.\n\nAre you sure you wish to continue?",
 				"Rebuild Index",
 				GenericMessageBoxButton.YesNo,
 				GenericMessageBoxIcon.Error);
 
-			if (deleteCabinetResult == GenericMessageBoxResult.No)
+			if (rebuildIndexResult == GenericMessageBoxResult.No)
 				return;
 
 			if (SelectedItem == null)
