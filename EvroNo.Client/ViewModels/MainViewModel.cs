@@ -707,8 +707,8 @@ namespace EvroNo.Client.ViewModels
                                 _isUploading = true;
                                 _uploadingDocumentId = info.Document.DocumentId;
 
-                                var window = App.Kernal.Get<TransferProgressViewModel>();
-                                window.Upload(new[] { info }, SilentUploadSuccess, SilentUploadFailure);
+                                var transferViewModel = App.Kernal.Get<TransferProgressViewModel>();
+                                transferViewModel.Upload(new[] { info }, SilentUploadSuccess, SilentUploadFailure);
 
                             }
                         }
