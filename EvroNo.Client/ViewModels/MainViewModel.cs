@@ -621,11 +621,11 @@ namespace EvroNo.Client.ViewModels
                         {
                             currentCount++;
 
-                            var checkForMore = false;
+                            var endOfBatchRun = false;
                             // Consecutive queued events that belong to the batch are taken
                             // together. Only the last one popped is processed below, and progress
                             // is reported for each one.
-                            while (!checkForMore && !_fileEventQueue.IsEmpty)
+                            while (!endOfBatchRun && !_fileEventQueue.IsEmpty)
                             {
                                 var nextFile = _fileEventQueue.Peek();
                                 var nextMatches = _localData.BatchImportFiles.Where(i => i.Contains(nextFile.FullPath));
@@ -639,7 +639,7 @@ namespace EvroNo.Client.ViewModels
                                 }
                                 else
                                 {
-                                    checkForMore = true;
+                                    endOfBatchRun = true;
                                 }
                                 
                             }
