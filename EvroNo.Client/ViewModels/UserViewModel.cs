@@ -111,7 +111,7 @@ namespace EvroNo.Client.ViewModels
                     Item = App.Kernal.Get<GroupViewModel>(new Ninject.Parameters.ConstructorArgument("group", group)) 
                 };
                 selectableUg.Item.DisplayName = group.GroupName;
-                selectableUg.PropertyChanged += (a, c) => { this.ChangesMade = true; };
+                selectableUg.PropertyChanged += (sender, args) => { this.ChangesMade = true; };
 
                 groups.Add(selectableUg);
             }
@@ -137,7 +137,7 @@ namespace EvroNo.Client.ViewModels
                 var userGroups = Groups.SelectMany(ug => _applicationData.Groups, (ug, g) => new { 
                     ug = ug, 
                     g = g 
-                }).Where(a => a.ug.IsSelected && a.ug.Item.GroupId == a.g.GroupId).Select(a => a.g).ToList();
+                }).Where(pair => pair.ug.IsSelected && pair.ug.Item.GroupId == pair.g.GroupId).Select(pair => pair.g).ToList();
 
                 response = _apiService.SetUserGroups(_applicationData.SessionId, _user.UserId, userGroups);
                 if (response.WasSuccessful)
