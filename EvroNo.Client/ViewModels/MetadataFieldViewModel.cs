@@ -184,18 +184,18 @@ namespace EvroNo.Client.ViewModels
 
                     // Parsed as double and cast, so "12.7" becomes 12; the fraction is dropped,
                     // not rounded.
-                    double IntegerValue;
+                    double integerValue;
                     if (!string.IsNullOrWhiteSpace(metadataField.DefaultValue))
-                        if (Double.TryParse(metadataField.DefaultValue, out IntegerValue))
-                            integerField.DefaultValue = (long)IntegerValue;
+                        if (Double.TryParse(metadataField.DefaultValue, out integerValue))
+                            integerField.DefaultValue = (long)integerValue;
 
                     if (!string.IsNullOrWhiteSpace(metadataField.Minimum))
-                        if (Double.TryParse(metadataField.Minimum, out IntegerValue))
-                            integerField.MinimumValue = (long)IntegerValue;
+                        if (Double.TryParse(metadataField.Minimum, out integerValue))
+                            integerField.MinimumValue = (long)integerValue;
 
                     if (!string.IsNullOrWhiteSpace(metadataField.Maximum))
-                        if (Double.TryParse(metadataField.Maximum, out IntegerValue))
-                            integerField.MaximumValue = (long)IntegerValue;
+                        if (Double.TryParse(metadataField.Maximum, out integerValue))
+                            integerField.MaximumValue = (long)integerValue;
 
                     viewModel = integerField;
                     break;
