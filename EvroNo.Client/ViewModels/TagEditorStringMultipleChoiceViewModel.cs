@@ -56,7 +56,7 @@ namespace EvroNo.Client.ViewModels
                     }
                     else
                     {
-                        string[] values = Value.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
+                        string[] values = Value.Split(new string[] { Constants.TagSeparator }, System.StringSplitOptions.RemoveEmptyEntries);
                         var lowerValues = values.Select(c => c.Trim().ToLower());
                         foreach (var choice in _choices)
                             choice.IsSelected = lowerValues.Contains(choice.Item.Trim().ToLower());
