@@ -33,7 +33,7 @@ namespace EvroNo.Common
         public static readonly string CantDeleteUsersGroup = "The users group can not be deleted.";
         public static readonly string CantDeleteOwnAccount = "Can not delete own account.";
         public static readonly string CantUnassignOwnAdministratorsGroup = "Can not unassign self from administrators group.";
-        public static readonly string CantDeleteUserWWhoOwnsDocuments = "Can not delete user as they currently own one or more documents.";
+        public static readonly string CantDeleteUserWhoOwnsDocuments = "Can not delete user as they currently own one or more documents.";
 
 
         public static readonly string FileNamingPatternRequired = "File Naming Pattern is required.";

@@ -37,7 +37,7 @@ namespace EvroNo.Server.Api
             // A user who still owns documents is never deleted; ownership must be moved first, so
             // no document is left pointing at a missing owner.
             if (documents.Any())
-                throw new EvroNoException(ErrorMessages.CantDeleteUserWWhoOwnsDocuments);
+                throw new EvroNoException(ErrorMessages.CantDeleteUserWhoOwnsDocuments);
 
             // Delete all document permissions the user has
             var userDocumentPermissions =
