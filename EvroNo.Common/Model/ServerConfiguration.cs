@@ -33,8 +33,8 @@ namespace EvroNo.Common.Model
             // The temp folder defaults to a subfolder of the product folder. It must stay
             // non-empty and within Constants.TempFolderMaxLength to pass validation.
             TempFolder                  = Path.Combine(Helper.GetProductFolder(), Constants.TempFolder);
-            AllowAutomaticLogin         = false;
-            CreateAutomaticUserAccounts = false;
+            AllowAutomaticLogin         = Constants.DefaultAllowAutomaticLogin;
+            CreateAutomaticUserAccounts = Constants.DefaultCreateAutomaticUserAccounts;
         }
 
         /// <summary>

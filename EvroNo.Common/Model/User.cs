@@ -42,12 +42,12 @@ namespace EvroNo.Common.Model
             IsActive                = true;
             FirstNames              = Constants.NewUserFirstNames;
             LastName                = Constants.NewUserLastName;
-            EnableAutomaticLogin    = true;
-            MinimizeToSystemTray    = false;
-            MinimizeOnOpen          = false;
-            AnimateScreenChanges    = true;
+            EnableAutomaticLogin    = Constants.DefaultEnableAutomaticLogin;
+            MinimizeToSystemTray    = Constants.DefaultMinimizeToSystemTray;
+            MinimizeOnOpen          = Constants.DefaultMinimizeOnOpen;
+            AnimateScreenChanges    = Constants.DefaultAnimateScreenChanges;
             // PdfPrinter starts empty rather than null.
-            PdfPrinter              = "";
+            PdfPrinter              = Constants.DefaultPdfPrinter;
             // Groups is never null on a new user, but a later assignment of null through the
             // setter is stored as-is.
             _groups = new List<Group>();
