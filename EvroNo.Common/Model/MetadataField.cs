@@ -46,7 +46,7 @@ namespace EvroNo.Common.Model
             Minimum             = string.Empty;
             Maximum             = string.Empty;
             // The default maximum length for text fields is 100 characters.
-            MaximumLength       = 100;
+            MaximumLength       = Constants.MaximumSingleLineTextBoxLength;
             IsRequired          = false;
             // This must stay after the MetadataFieldId assignment, whose setter resets IsNew to
             // false.
