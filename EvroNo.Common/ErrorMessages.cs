@@ -120,7 +120,7 @@ namespace EvroNo.Common
         public static readonly string SubPathPatternTooLong = string.Format("Sub Path Pattern exceeds maximum length of {0} characters.", Constants.SubPathPatternMaxLength);
         public static readonly string ConditionValueTooLong = string.Format("Condition value exceeds maximum length of {0} characters.", Constants.ConditionValueMaxLength);
         public static readonly string LoginIdTooLong = string.Format("Login Id value exceeds maximum length of {0} characters.", Constants.LoginIdMaxLength);
-        public static readonly string LoginHashPasswordTooLong = string.Format("Login Password Hash value exceeds maximum length of {0} characters.", Constants.LoginPasswordHashMaxLength);
+        public static readonly string LoginPasswordHashTooLong = string.Format("Login Password Hash value exceeds maximum length of {0} characters.", Constants.LoginPasswordHashMaxLength);
         public static readonly string FirstNamesTooLong = string.Format("First Names value exceeds maximum length of {0} characters.", Constants.FirstNamesMaxLength);
         public static readonly string LastNameTooLong = string.Format("Last Name value exceeds maximum length of {0} characters.", Constants.LastNameMaxLength);
         public static readonly string MetadataFieldNameTooLong = string.Format("Tag Name value exceeds maximum length of {0} characters.", Constants.MetadataFieldNameMaxLength);
