@@ -43,7 +43,7 @@ namespace EvroNo.Server
             {
                 _logger.Log("{0} Server starting...", Constants.ProductName); //Starting message, important to remain here as first entry in the log!!
 
-                _evroNoApi = Program.Kernal.Get<EvroNoApi>();
+                _evroNoApi = Program.Kernel.Get<EvroNoApi>();
                 _evroNoApi.Startup();
 
                 //Start the service

@@ -8,7 +8,7 @@ namespace EvroNo.Server
 {
     public static class Program
     {
-        public static readonly IKernel Kernal = new StandardKernel(new DefaultModule());
+        public static readonly IKernel Kernel = new StandardKernel(new DefaultModule());
 
         static void Main()
         {
@@ -17,7 +17,7 @@ namespace EvroNo.Server
 
             ServiceBase[] ServicesToRun = new ServiceBase[] 
             { 
-                Kernal.Get<EvroNoService>() 
+                Kernel.Get<EvroNoService>() 
             };
             ServiceBase.Run(ServicesToRun);
         }

@@ -20,10 +20,10 @@ namespace EvroNo.Server.Services
 
 		public ApiService()
 		{
-			// The API is resolved from Program.Kernal once per ApiService instance, so the kernel
+			// The API is resolved from Program.Kernel once per ApiService instance, so the kernel
 			// must have its bindings in place before WCF builds the first service instance. If
 			// Ninject cannot resolve the type, Get throws and the instance is never created.
-			_api = Program.Kernal.Get<EvroNoApi>();
+			_api = Program.Kernel.Get<EvroNoApi>();
 		}
 
 		/// <summary>
