@@ -341,7 +341,7 @@ namespace EvroNo.Server.Services
 
         public ResultDto<IList<DocumentMetadataDto>> GetMetadataFieldUniqueValues(Guid sessionId, Guid metadataFieldId)
         {
-            Result<System.Collections.Generic.List<DocumentMetadata>> result = _api.GetMetadataFieldUniqueValues(sessionId, metadataFieldId);
+            Result<List<DocumentMetadata>> result = _api.GetMetadataFieldUniqueValues(sessionId, metadataFieldId);
             var resultDto = new ResultDto<IList<DocumentMetadataDto>>();
             resultDto.Message = result.Message;
             resultDto.WasSuccessful = result.WasSuccessful;
@@ -354,7 +354,7 @@ namespace EvroNo.Server.Services
 
         public ResultDto<IList<MetadataFieldChoiceDto>> GetMetadataFieldChoices(Guid sessionId, Guid metadataFieldId)
         {
-            Result<System.Collections.Generic.List<MetadataFieldChoice>> result = _api.GetMetadataFieldChoices(sessionId, metadataFieldId);
+            Result<List<MetadataFieldChoice>> result = _api.GetMetadataFieldChoices(sessionId, metadataFieldId);
             var resultDto = new ResultDto<IList<MetadataFieldChoiceDto>>();
             resultDto.Message = result.Message;
             resultDto.WasSuccessful = result.WasSuccessful;
