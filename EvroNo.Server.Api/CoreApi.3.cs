@@ -18,7 +18,7 @@ namespace EvroNo.Server.Api
 	/// <summary>
 	/// Handles primary actions for the EvroNo server.
 	/// </summary>
-	partial class CoreApi : IApi
+	internal partial class CoreApi : IApi
 	{
 		#region Fields
 

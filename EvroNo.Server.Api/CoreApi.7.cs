@@ -17,7 +17,7 @@ using EvroNo.Server.Api.Tasks;
 
 namespace EvroNo.Server.Api
 {
-    partial class CoreApi : IApi
+    internal partial class CoreApi : IApi
     {
         #region Methods
 
