@@ -132,9 +132,7 @@ namespace EvroNo.Server.Api
 				throw new EvroNoException(ErrorMessages.NotAuthorized);
 			}
 
-			Result<List<DocumentPermission>> res = new Result<List<DocumentPermission>>(document.Permissions);
-
-			return res;
+			return new Result<List<DocumentPermission>>(document.Permissions);
 		}
 
 		public Result SetDocumentPermissions(
@@ -221,9 +219,7 @@ namespace EvroNo.Server.Api
 				}
 			}
 
-			Result<List<DocumentMetadata>> res = new Result<List<DocumentMetadata>>(document.Metadata);
-
-			return res;
+			return new Result<List<DocumentMetadata>>(document.Metadata);
 		}
 
 		public Result SetDocumentMetadata(
@@ -375,8 +371,7 @@ namespace EvroNo.Server.Api
 				}
 			}
 			
-			var result = new Result<Permission>(permissions);
-			return result;
+			return new Result<Permission>(permissions);
 		}
 
 		public Result<SearchResult> SearchDocuments(Guid sessionId, string searchString)

@@ -65,8 +65,7 @@ namespace EvroNo.Server.Api
             if (data == null)
                 throw new EvroNoException(ErrorMessages.DiskOperationFailed);
 
-            var result = new Result<byte[]>(data);
-            return result;
+            return new Result<byte[]>(data);
         }
 
         public Result DocumentDownloadEnd(Guid sessionId) {
@@ -83,8 +82,7 @@ namespace EvroNo.Server.Api
             session.IsDownloading = false;
             _dataStore.Sessions.SaveChanges();
 
-            var result = new Result();
-            return result;
+            return new Result();
         }
 
         /// <summary>
@@ -98,8 +96,7 @@ namespace EvroNo.Server.Api
             if (session == null)
                 throw new EvroNoException(ErrorMessages.SessionTerminated);
 
-            var result = new Result<List<MetadataField>>(_dataStore.MetadataFields.GetAll().OrderBy(mf => mf.MetadataFieldName).ToList());
-            return result;
+            return new Result<List<MetadataField>>(_dataStore.MetadataFields.GetAll().OrderBy(mf => mf.MetadataFieldName).ToList());
         }
 
         /// <summary>
@@ -117,8 +114,7 @@ namespace EvroNo.Server.Api
             if (field == null)
                 throw new EvroNoException(ErrorMessages.MetadataFieldNotFound);
 
-            var result = new Result<MetadataField>(field);
-            return result;
+            return new Result<MetadataField>(field);
         }
 
         /// <summary>
@@ -192,8 +188,7 @@ namespace EvroNo.Server.Api
 
             _dataStore.MetadataFields.SaveChanges();
 
-            var result = new Result();
-            return result;
+            return new Result();
         }
 
         public Result DeleteMetadataField(Guid sessionId, Guid metadataFieldId) {
@@ -240,8 +235,7 @@ namespace EvroNo.Server.Api
 
             _dataStore.MetadataFields.SaveChanges();
 
-            var result = new Result();
-            return result;
+            return new Result();
         }
 
         public Result<List<DocumentMetadata>> GetMetadataFieldUniqueValues(Guid sessionId, Guid metadataFieldId) {
@@ -258,8 +252,7 @@ namespace EvroNo.Server.Api
                 .GroupBy(dm => new { dm.StringValue, dm.IntegerValue, dm.DateTimeValue, dm.BooleanValue, dm.FloatValue })
                 .Select(g => g.First());
 
-            var result = new Result<List<DocumentMetadata>>(data.ToList());
-            return result;
+            return new Result<List<DocumentMetadata>>(data.ToList());
         }
 
         /// <summary>
@@ -275,8 +268,7 @@ namespace EvroNo.Server.Api
             if (field == null)
                 throw new EvroNoException(ErrorMessages.MetadataFieldNotFound);
 
-            var result = new Result<List<MetadataFieldChoice>>(field.Choices);
-            return result;
+            return new Result<List<MetadataFieldChoice>>(field.Choices);
         }
 
         /// <summary>
@@ -322,8 +314,7 @@ namespace EvroNo.Server.Api
 
             _dataStore.MetadataFieldChoices.SaveChanges();
 
-            var result = new Result();
-            return result;
+            return new Result();
         }
 
         /// <summary>

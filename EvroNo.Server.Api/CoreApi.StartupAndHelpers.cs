@@ -535,7 +535,7 @@ namespace EvroNo.Server.Api
                 features.Add(Constants.FeatureAllowShredOnDelete);
             }
 
-            var result = new Result<Version>(new Version
+            return new Result<Version>(new Version
                 {
                     ProductName = string.Format("{0} {1}", Constants.ShortCompanyName, Constants.ProductName),
                     Edition = license.Edition,
@@ -547,8 +547,6 @@ namespace EvroNo.Server.Api
                     SerialNumber = license.SerialNumber,
                     Features = features.ToArray()
                 });
-
-            return result;
         }
 
         /// <summary>

@@ -253,8 +253,6 @@ namespace EvroNo.Server.Api
             if (_logger != null)
                 _logger.Log("[{0}] Begin Upload of document data...", session.SessionId.ToString());
             
-            Result result = new Result();
-
             if (!session.IsUploading)
                 throw new EvroNoException(ErrorMessages.SessionUploadNotInProgress);
 
@@ -277,7 +275,7 @@ namespace EvroNo.Server.Api
             if (_logger != null)
                 _logger.Log("[{0}] Upload of document data successful", session.SessionId.ToString());
 
-            return result;
+            return new Result();
         }
 
         public Result DocumentUploadEnd(Guid sessionId)
