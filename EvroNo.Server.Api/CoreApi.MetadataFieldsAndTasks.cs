@@ -183,7 +183,7 @@ namespace EvroNo.Server.Api
             var sessions = _dataStore.Sessions.GetAll();
             foreach (var s in sessions.Where(s => s.SessionId != sessionId))
             {
-                s.DataSetChangesEnum |= (DataSets)(DataSets.MetadataFields | DataSets.MetadataFieldChoices | DataSets.Documents);
+                s.DataSetChangesEnum |= (DataSets.MetadataFields | DataSets.MetadataFieldChoices | DataSets.Documents);
             }
 
             _dataStore.MetadataFields.SaveChanges();
