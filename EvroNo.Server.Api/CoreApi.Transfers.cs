@@ -59,13 +59,13 @@ namespace EvroNo.Server.Api
                 foreach (Document document in documents)
                 {
                     object[] values = new object[Constants.FixedDocumentColumns + metadataColumnCount];
-                    values[0] = document.DocumentId;
-                    values[1] = document.ServerFileName;
-                    values[2] = document.OriginalFileName;
-                    values[3] = document.DateModified;
-                    values[4] = document.OwnerId == session.UserId;
-                    values[5] = document.Size;
-                    values[6] = (int)Helper.GetDocumentFlags(session.UserId, session.User.Groups, document, document.Permissions);
+                    values[Constants.ColumnIndexDocumentId] = document.DocumentId;
+                    values[Constants.ColumnIndexServerFilename] = document.ServerFileName;
+                    values[Constants.ColumnIndexOriginalFilename] = document.OriginalFileName;
+                    values[Constants.ColumnIndexDateModified] = document.DateModified;
+                    values[Constants.ColumnIndexIsOwner] = document.OwnerId == session.UserId;
+                    values[Constants.ColumnIndexSize] = document.Size;
+                    values[Constants.ColumnIndexFlags] = (int)Helper.GetDocumentFlags(session.UserId, session.User.Groups, document, document.Permissions);
 
                     int index = Constants.FixedDocumentColumns;
 
