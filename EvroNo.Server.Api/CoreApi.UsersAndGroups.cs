@@ -242,9 +242,9 @@ namespace EvroNo.Server.Api
                 // True only when none of the requested groups is the Administrators group, so the
                 // check below fires when the caller's own account would drop out of it. Other
                 // users may still lose the Administrators group.
-                var willBeAssignedAdministratorsGroup =
+                var willBeUnassignedAdministratorsGroup =
                     groups.All(g => g.GroupId != Group.AdministratorsGroup.GroupId);
-                if (willBeAssignedAdministratorsGroup && session.UserId == userId)
+                if (willBeUnassignedAdministratorsGroup && session.UserId == userId)
                     throw new EvroNoException(ErrorMessages.CantUnassignOwnAdministratorsGroup);
             }
 
