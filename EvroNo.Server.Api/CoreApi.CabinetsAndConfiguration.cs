@@ -165,11 +165,11 @@ namespace EvroNo.Server.Api
 			if (cab == null || rootPathChanged)
 			{
 				// insure that all paths exist
-				string rootIndexPath = cabinet.RootPath;
+				string rootPath = cabinet.RootPath;
 				string indexPath = Path.Combine(cabinet.RootPath, Constants.IndexFolder);
 				string documentsPath = Path.Combine(cabinet.RootPath, Constants.DocumentsFolder);
 
-				Directory.CreateDirectory(rootIndexPath);
+				Directory.CreateDirectory(rootPath);
 				Directory.CreateDirectory(indexPath);
 				Directory.CreateDirectory(documentsPath);
 

@@ -42,9 +42,9 @@ namespace EvroNo.Server.Api
             if (cabinet == null)
                 throw new EvroNoException(ErrorMessages.CabinetNotFound);
 
-            var indexFile = Path.Combine(cabinet.RootPath, Constants.IndexFolder);
+            var indexPath = Path.Combine(cabinet.RootPath, Constants.IndexFolder);
             var metadataFields = _dataStore.MetadataFields.GetAll().ToArray();
-            _indexManager.UpdateDocuments(indexFile, new[] { document }, metadataFields);
+            _indexManager.UpdateDocuments(indexPath, new[] { document }, metadataFields);
 
 
             _dataStore.Sessions.SaveChanges();
@@ -346,13 +346,13 @@ namespace EvroNo.Server.Api
                 case TaskTypes.RebuildIndex:
                     if (task.ObjectId == null)
                         throw new EvroNoException(ErrorMessages.InvalidTaskObjectId);
-                    var _cabinet = _dataStore.Cabinets.GetOne(new CabinetByIdQuery(task.ObjectId.Value));
-                    if (_cabinet == null)
+                    var cabinetToRebuild = _dataStore.Cabinets.GetOne(new CabinetByIdQuery(task.ObjectId.Value));
+                    if (cabinetToRebuild == null)
                         throw new EvroNoException(ErrorMessages.CabinetNotFound);
                     if (IsTaskOnPrimaryObjectCurrentUnderway(TaskTypes.RebuildIndex, task.ObjectId.Value))
                         throw new EvroNoException(ErrorMessages.TaskAlreadyInProgress);
 
-                    task.TaskDescription = string.Format("Rebuild index on {0} cabinet", _cabinet.CabinetName);
+                    task.TaskDescription = string.Format("Rebuild index on {0} cabinet", cabinetToRebuild.CabinetName);
                     worker = new RebuildIndexTask(task, _dataStore, _logger, _indexManager, _fileManager);
                     break;
                 case TaskTypes.CountCabinetSize:

@@ -87,15 +87,15 @@ namespace EvroNo.Server.Api
 				// between the lookup and the cancel request.
 				System.Threading.Monitor.Enter(_serverMemoryStorage.TaskWorkerLock, ref lockTaken);
 
-				var task = _serverMemoryStorage.TaskWorkers
+				var taskWorker = _serverMemoryStorage.TaskWorkers
 					.Where(t => t.Task.TaskId == taskId).FirstOrDefault();
 
-				if (task == null)
+				if (taskWorker == null)
 				{
 					throw new EvroNoException(ErrorMessages.TaskNotFound);
 				}
 
-				task.Cancel(false);
+				taskWorker.Cancel(false);
 				return new Result();
 			}
 			finally
