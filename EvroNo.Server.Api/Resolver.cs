@@ -142,9 +142,9 @@ namespace EvroNo.Server.Api
 
 		private static string ResolveVariable(string text, string variableName, string variableValue)
 		{
-			string s = Constants.TokenStart + variableName + Constants.TokenEnd;
+			string token = Constants.TokenStart + variableName + Constants.TokenEnd;
 
-			return text.Contains(s) ? text.Replace(s, variableValue) : text;
+			return text.Contains(token) ? text.Replace(token, variableValue) : text;
 		}
 
 		private static string ResolveStringUser(string text, string variablePrefix, User user)
@@ -231,22 +231,22 @@ namespace EvroNo.Server.Api
 
 			// Do the comparison.
 
-			int c = Comparer.Default.Compare(objectA, objectB);
+			int comparison = Comparer.Default.Compare(objectA, objectB);
 
 			switch (@operator)
 			{
 				case ConditionOperators.Equal:
-					return c == 0;
+					return comparison == 0;
 				case ConditionOperators.NotEqual:
-					return c != 0;
+					return comparison != 0;
 				case ConditionOperators.GreaterThan:
-					return c > 0;
+					return comparison > 0;
 				case ConditionOperators.LessThan:
-					return c < 0;
+					return comparison < 0;
 				case ConditionOperators.GreaterThanOrEqual:
-					return c > 0 || c == 0;
+					return comparison > 0 || comparison == 0;
 				case ConditionOperators.LessThanOrEqual:
-					return c < 0 || c == 0;
+					return comparison < 0 || comparison == 0;
 			}
 
 			return false;
@@ -256,20 +256,20 @@ namespace EvroNo.Server.Api
 		{
 			// First determine which variables are valid and resolve them.
 
-			object o = ResolveConditionDate(value, "Now", DateTime.Now);
+			object resolved = ResolveConditionDate(value, "Now", DateTime.Now);
 
-			if (o != null)
-				return o;
+			if (resolved != null)
+				return resolved;
 
 			if (Document != null)
 			{
-				o = ResolveConditionDate(value, "Created", Document.DateCreated);
-				if (o != null)
-					return o;
+				resolved = ResolveConditionDate(value, "Created", Document.DateCreated);
+				if (resolved != null)
+					return resolved;
 
-				o = ResolveConditionDate(value, "Modified", Document.DateModified);
-				if (o != null)
-					return o;
+				resolved = ResolveConditionDate(value, "Modified", Document.DateModified);
+				if (resolved != null)
+					return resolved;
 
 				if (value == "DocumentId")
 					return Document.DocumentId.ToString();
@@ -285,16 +285,16 @@ namespace EvroNo.Server.Api
 
 			if (Owner != null)
 			{
-				o = ResolveConditionUser(value, "Owner", Owner);
-				if (o != null)
-					return o;
+				resolved = ResolveConditionUser(value, "Owner", Owner);
+				if (resolved != null)
+					return resolved;
 			}
 
 			if (SessionId != Guid.Empty && User != null)
 			{
-				o = ResolveConditionUser(value, "User", User);
-				if (o != null)
-					return o;
+				resolved = ResolveConditionUser(value, "User", User);
+				if (resolved != null)
+					return resolved;
 			}
 
 			if (value == "ServerName")
@@ -325,9 +325,9 @@ namespace EvroNo.Server.Api
 									return md.IntegerValue.GetValueOrDefault();
 								break;
 							case MetadataFieldTypes.DateTime:
-								o = ResolveConditionDate(value, field.MetadataFieldName, md.DateTimeValue.GetValueOrDefault());
-								if (o != null)
-									return o;
+								resolved = ResolveConditionDate(value, field.MetadataFieldName, md.DateTimeValue.GetValueOrDefault());
+								if (resolved != null)
+									return resolved;
 								break;
 							case MetadataFieldTypes.Boolean:
 								if (value == field.MetadataFieldName)
