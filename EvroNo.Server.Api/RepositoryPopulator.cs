@@ -23,11 +23,11 @@ namespace EvroNo.Server.Api
 
 		public bool IsPopulated()
 		{
-			bool r = false;
+			bool isPopulated = false;
 
 			try
 			{
-				r = _dataStore.Sequences.GetAll().Any();
+				isPopulated = _dataStore.Sequences.GetAll().Any();
 			}
 			catch (Exception e)
 			{
@@ -35,12 +35,12 @@ namespace EvroNo.Server.Api
 					_logger.Log("Unexpected error whilst calling IsPopulated: " + (e.InnerException ?? e).Message);
 			}
 
-			return r;
+			return isPopulated;
 		}
 
 		public Result Populate()
 		{
-			Result r = new Result();
+			Result result = new Result();
 
 			try
 			{
@@ -114,10 +114,10 @@ namespace EvroNo.Server.Api
 				if (_logger != null)
 					_logger.Log("Unexpected error whilst calling Populate: " + e.Message);
 
-				r = new Result(e.Message);
+				result = new Result(e.Message);
 			}
 
-			return r;
+			return result;
 		}
 	}
 }
