@@ -16,7 +16,7 @@ namespace EvroNo.Server.Api
         {
             // The criteria list grows by up to five entries per token, so a long search string
             // yields many criteria.
-            var criterias = new List<SearchCriteria>();
+            var criteria = new List<SearchCriteria>();
             var tokens = new List<string>(GetTokens(searchString));
             foreach (var token in tokens)
             {
@@ -28,43 +28,43 @@ namespace EvroNo.Server.Api
                     case "System.String":
                         // Text tokens are wrapped in % on both sides so each LIKE matches the
                         // token anywhere in the field, e.g. "invoice" becomes "%invoice%".
-                        criterias.Add(new SearchCriteria { Field = "Title", Operator = "LIKE", Value = "%" + tokenValue + "%" });
-                        criterias.Add(new SearchCriteria { Field = "OriginalFileName", Operator = "LIKE", Value = "%" + tokenValue + "%" });
-                        criterias.Add(new SearchCriteria { Field = "ServerFileName", Operator = "LIKE", Value = "%" + tokenValue + "%" });
-                        criterias.Add(new SearchCriteria { Field = "StringValue", Operator = "LIKE", Value = "%" + tokenValue + "%" });
+                        criteria.Add(new SearchCriteria { Field = "Title", Operator = "LIKE", Value = "%" + tokenValue + "%" });
+                        criteria.Add(new SearchCriteria { Field = "OriginalFileName", Operator = "LIKE", Value = "%" + tokenValue + "%" });
+                        criteria.Add(new SearchCriteria { Field = "ServerFileName", Operator = "LIKE", Value = "%" + tokenValue + "%" });
+                        criteria.Add(new SearchCriteria { Field = "StringValue", Operator = "LIKE", Value = "%" + tokenValue + "%" });
                         break;
                     case "System.Int32":
                         // An integer token is compared both as a metadata value and as a file
                         // size, so "42" matches either.
-                        criterias.Add(new SearchCriteria { Field = "IntegerValue", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "Size", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "IntegerValue", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "Size", Operator = "=", Value = tokenValue });
                         break;
                     case "System.Double":
-                        criterias.Add(new SearchCriteria { Field = "FloatValue", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "FloatValue", Operator = "=", Value = tokenValue });
                         break;
                     case "System.DateTime":
-                        criterias.Add(new SearchCriteria { Field = "DateCreated", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "DateModified", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "DateAccessed", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "DateUploaded", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "DateTimeValue", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "DateCreated", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "DateModified", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "DateAccessed", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "DateUploaded", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "DateTimeValue", Operator = "=", Value = tokenValue });
                         break;
 
                     case "System.Boolean":
-                        criterias.Add(new SearchCriteria { Field = "BooleanValue", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "BooleanValue", Operator = "=", Value = tokenValue });
                         break;
 
                     // A Guid token is tried as a document, owner and cabinet id at once.
                     case "System.Guid":
-                        criterias.Add(new SearchCriteria { Field = "DocumentId", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "OwnerId", Operator = "=", Value = tokenValue });
-                        criterias.Add(new SearchCriteria { Field = "CabinetId", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "DocumentId", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "OwnerId", Operator = "=", Value = tokenValue });
+                        criteria.Add(new SearchCriteria { Field = "CabinetId", Operator = "=", Value = tokenValue });
                         break;
                 }
 
             }
 
-            return criterias.ToArray();
+            return criteria.ToArray();
         }
 
         /// <summary>
