@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Documents;
-using DocumentSource = Lucene.Net.Documents.Document;
+using LuceneDocument = Lucene.Net.Documents.Document;
 
 using Lucene.Net.Index;
 using Lucene.Net.QueryParsers.Classic;
@@ -128,7 +128,7 @@ namespace EvroNo.Server.Api {
                 foreach (var document in documents) {
                     insertCount++;
 
-                    var doc = new DocumentSource();
+                    var doc = new LuceneDocument();
                     var fullContents = new StringBuilder();
 
                     // Store each field individually so we can distinguish different types of search
