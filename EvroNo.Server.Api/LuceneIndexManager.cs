@@ -196,8 +196,7 @@ namespace EvroNo.Server.Api {
                                     doc.RemoveField(field.MetadataFieldName);
                                 }
 
-                                var metadataField = new Field(field.MetadataFieldName, value, Field.Store.NO, Field.Index.ANALYZED, Field.TermVector.YES);
-                                doc.Add(metadataField);
+                                doc.Add(new Field(field.MetadataFieldName, value, Field.Store.NO, Field.Index.ANALYZED, Field.TermVector.YES));
 
                                 //Add metadata values to full contents
                                 fullContents.Append(value + " ");
