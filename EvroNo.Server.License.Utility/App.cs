@@ -14,7 +14,7 @@ namespace EvroNo.Server.License.Utility
         /// One kernel for the whole process; all services and view models are resolved from this
         /// static instance.
         /// </summary>
-        public static readonly IKernel Kernal = new StandardKernel(new DefaultModule());
+        public static readonly IKernel Kernel = new StandardKernel(new DefaultModule());
 
         public App()
         {
@@ -28,10 +28,10 @@ namespace EvroNo.Server.License.Utility
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
-            var windowService = Kernal.Get<IWindowService>();
+            var windowService = Kernel.Get<IWindowService>();
 
             // display the main window
-            windowService.ShowWindow(new MainWindow(), Kernal.Get<MainViewModel>());
+            windowService.ShowWindow(new MainWindow(), Kernel.Get<MainViewModel>());
         }
     }
 }
