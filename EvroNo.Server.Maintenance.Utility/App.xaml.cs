@@ -22,7 +22,7 @@ namespace EvroNo.Server.Maintenance.Utility
     {
         #region Global variables
 
-        public static readonly IKernel Kernal;
+        public static readonly IKernel Kernel;
 
         #endregion
 
@@ -39,9 +39,9 @@ namespace EvroNo.Server.Maintenance.Utility
 
         static App()
         {
-            // Built once, before any App instance exists, so every caller of App.Kernal shares one
+            // Built once, before any App instance exists, so every caller of App.Kernel shares one
             // kernel.
-            Kernal = new StandardKernel(new DefaultModule());
+            Kernel = new StandardKernel(new DefaultModule());
         }
 
         public App()
@@ -68,10 +68,10 @@ namespace EvroNo.Server.Maintenance.Utility
                 return;
 
             // Get the window service
-            IWindowService windowService = Kernal.Get<IWindowService>();
+            IWindowService windowService = Kernel.Get<IWindowService>();
 
             // Show the main window
-            windowService.ShowWindow(new MainWindow(), Kernal.Get<MainViewModel>());
+            windowService.ShowWindow(new MainWindow(), Kernel.Get<MainViewModel>());
         }
 
         #endregion
@@ -130,7 +130,7 @@ namespace EvroNo.Server.Maintenance.Utility
             {
                 // Any failure is shown with the product caption, and then the application is asked
                 // to shut down.
-                var windowService = Kernal.Get<IWindowService>();
+                var windowService = Kernel.Get<IWindowService>();
                 windowService.ShowMessage("Failed to load Server configuration: " + ex.Message, string.Format("{0} Maintenance Utility", Common.Constants.ProductName));
                 Application.Current.Shutdown();
             }

@@ -85,7 +85,7 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 			catch (Exception x)
 			{
 				// Something happened - tell the user
-				IWindowService wializard = App.Kernal.Get<IWindowService>();
+				IWindowService wializard = App.Kernel.Get<IWindowService>();
 				wializard.ShowMessage(x.Message, string.Format("{0} Maintenance Utility", Constants.ProductName));
 
 				// Count the number of attempts
