@@ -85,8 +85,8 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 			catch (Exception x)
 			{
 				// Something happened - tell the user
-				IWindowService wializard = App.Kernel.Get<IWindowService>();
-				wializard.ShowMessage(x.Message, string.Format("{0} Maintenance Utility", Constants.ProductName));
+				IWindowService windowService = App.Kernel.Get<IWindowService>();
+				windowService.ShowMessage(x.Message, string.Format("{0} Maintenance Utility", Constants.ProductName));
 
 				// Count the number of attempts
 				this._loginAttempts++;
