@@ -36,28 +36,28 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 		{
 			add
 			{
-				EventHandler<ResultEventArgs> handler2;
-				EventHandler<ResultEventArgs> close = this._close;
+				EventHandler<ResultEventArgs> original;
+				EventHandler<ResultEventArgs> current = this._close;
 				do
 				{
-					handler2 = close;
-					EventHandler<ResultEventArgs> handler3 = (EventHandler<ResultEventArgs>)Delegate.Combine(handler2, value);
-					close = System.Threading.Interlocked.CompareExchange(ref this._close, handler3, handler2);
+					original = current;
+					EventHandler<ResultEventArgs> combined = (EventHandler<ResultEventArgs>)Delegate.Combine(original, value);
+					current = System.Threading.Interlocked.CompareExchange(ref this._close, combined, original);
 				}
-				while (close != handler2);
+				while (current != original);
 			}
 
 			remove
 			{
-				EventHandler<ResultEventArgs> handler2;
-				EventHandler<ResultEventArgs> close = this._close;
+				EventHandler<ResultEventArgs> original;
+				EventHandler<ResultEventArgs> current = this._close;
 				do
 				{
-					handler2 = close;
-					EventHandler<ResultEventArgs> handler3 = (EventHandler<ResultEventArgs>)Delegate.Remove(handler2, value);
-					close = System.Threading.Interlocked.CompareExchange(ref this._close, handler3, handler2);
+					original = current;
+					EventHandler<ResultEventArgs> remaining = (EventHandler<ResultEventArgs>)Delegate.Remove(original, value);
+					current = System.Threading.Interlocked.CompareExchange(ref this._close, remaining, original);
 				}
-				while (close != handler2);
+				while (current != original);
 			}
 		}
 
