@@ -30,7 +30,7 @@ namespace EvroNo.Server.Maintenance.Utility.ViewModels
 
 		#endregion
 
-		#region Poperties
+		#region Properties
 
 		public string Title { get; private set; }
 
