@@ -31,7 +31,7 @@ namespace EvroNo.Client
         private static Thread _startupThread;
         [NotNull]
         public static EventWaitHandle InstanceEvent;
-        public static readonly IKernel Kernal = new StandardKernel(new DefaultModule());
+        public static readonly IKernel Kernel = new StandardKernel(new DefaultModule());
 
         public App()
         {
@@ -70,8 +70,8 @@ namespace EvroNo.Client
         {
             if(PerformAutomaticLogin())
                 return;
-            IWindowService _windowService = Kernal.Get<IWindowService>();
-            _windowService.ShowWindow(new LoginWindow(), Kernal.Get<LoginViewModel>(),
+            IWindowService _windowService = Kernel.Get<IWindowService>();
+            _windowService.ShowWindow(new LoginWindow(), Kernel.Get<LoginViewModel>(),
                                       new Action<LoginViewModel>(OnLoginWindowClosing));
         }
 
@@ -85,7 +85,7 @@ namespace EvroNo.Client
 
         private static bool PerformAutomaticLogin()
         {
-            ILocalData _localData = Kernal.Get<ILocalData>();
+            ILocalData _localData = Kernel.Get<ILocalData>();
             _localData.Load();
 
             if (string.IsNullOrWhiteSpace(_localData.LastServer))
@@ -138,31 +138,31 @@ namespace EvroNo.Client
             int port = Common.Helper.GetPortFromAddress(serverAddress);
 
             // Replace default API binding with new values
-            Kernal.Unbind<IApi>();
-            Kernal.Bind<IApi>()
+            Kernel.Unbind<IApi>();
+            Kernel.Bind<IApi>()
                 .To<EvroNoApi>()
                 .InSingletonScope()
                 .WithConstructorArgument("server", server)
                 .WithConstructorArgument("port", port)
                 .WithConstructorArgument("binding", binding);
 
-            IWindowService _windowService = Kernal.Get<IWindowService>();
-            IApplicationData _applicationData = Kernal.Get<IApplicationData>();
-            IApi _api = Kernal.Get<IApi>();
+            IWindowService _windowService = Kernel.Get<IWindowService>();
+            IApplicationData _applicationData = Kernel.Get<IApplicationData>();
+            IApi _api = Kernel.Get<IApi>();
             _applicationData.SessionId = sessionId;
             _applicationData.Server = serverAddress;
             _applicationData.User = new User { UserId = userId };
             _applicationData.RefreshDataSets(DataSets.All, _api);
 
-            ILocalData _localData = Kernal.Get<ILocalData>();
+            ILocalData _localData = Kernel.Get<ILocalData>();
             string homePath = _localData.WorkingFolder;
             if (!Directory.Exists(homePath))
                 Directory.CreateDirectory(homePath);
 
-            MainWindow mainWindow = Kernal.Get<MainWindow>();
-            Kernal.Bind<IWindow>().ToConstant(mainWindow).InSingletonScope().Named("MainWindow");
+            MainWindow mainWindow = Kernel.Get<MainWindow>();
+            Kernel.Bind<IWindow>().ToConstant(mainWindow).InSingletonScope().Named("MainWindow");
 
-            _windowService.ShowWindow(mainWindow, Kernal.Get<MainViewModel>());
+            _windowService.ShowWindow(mainWindow, Kernel.Get<MainViewModel>());
             _windowService.ShowDialog(new NagWindow(), new NagViewModel());
         }
 

@@ -89,7 +89,7 @@ namespace EvroNo.Client.Commands
                 if (documentsToDownload.Count > 0)
                 {
                     var window = new TransferProgressWindow();
-                    var viewModel = App.Kernal.Get<TransferProgressViewModel>();
+                    var viewModel = App.Kernel.Get<TransferProgressViewModel>();
                     // The callback relies on documentsPaths and documentsToDownload being filled
                     // in step, so index i in one names the same document as index i in the other.
                     viewModel.Download(documentsToDownload, () =>

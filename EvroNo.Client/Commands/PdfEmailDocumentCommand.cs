@@ -86,7 +86,7 @@ namespace EvroNo.Client.Commands
                 if (documentsToDownload.Count > 0)
                 {
                     var window = new TransferProgressWindow();
-                    var viewModel = App.Kernal.Get<TransferProgressViewModel>();
+                    var viewModel = App.Kernel.Get<TransferProgressViewModel>();
                     // The callback relies on documentsPaths and documentsToDownload having the
                     // same order and count.
                     viewModel.Download(documentsToDownload, () =>

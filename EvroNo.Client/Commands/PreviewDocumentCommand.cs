@@ -72,7 +72,7 @@ namespace EvroNo.Client.Commands
             if (documentsToDownload.Count > 0)
             {
                 var window = new TransferProgressWindow();
-                var viewModel = App.Kernal.Get<TransferProgressViewModel>();
+                var viewModel = App.Kernel.Get<TransferProgressViewModel>();
                 // No completion callback, and TouchDocument is never called, so previewing does
                 // not mark documents as used.
                 viewModel.Download(documentsToDownload, null);

@@ -80,7 +80,7 @@ namespace EvroNo.Client.Commands
                 if (documentsToDownload.Count > 0)
                 {
                     var window = new TransferProgressWindow();
-                    var viewModel = App.Kernal.Get<TransferProgressViewModel>();
+                    var viewModel = App.Kernel.Get<TransferProgressViewModel>();
                     // The callback pairs documentsPaths[i] with documentsToDownload[i], so both
                     // lists must stay aligned.
                     viewModel.Download(documentsToDownload, () =>

@@ -20,7 +20,7 @@ namespace EvroNo.Client.Commands
 
         public void Execute(object parameter)
         {
-            _windowService.ShowDialog(new AboutWindow(), App.Kernal.Get<AboutViewModel>());
+            _windowService.ShowDialog(new AboutWindow(), App.Kernel.Get<AboutViewModel>());
         }
 
         public bool CanExecute(object parameter)

@@ -42,7 +42,7 @@ namespace EvroNo.Client.Helpers
 
                 // Background callers (the poll, the search fetch) show the window on the UI thread.
                 var viewModel = new ErrorViewModel(result.Message, description);
-                Action showError = () => App.Kernal.Get<IWindowService>().ShowDialog(new ErrorWindow(), viewModel);
+                Action showError = () => App.Kernel.Get<IWindowService>().ShowDialog(new ErrorWindow(), viewModel);
                 if (App.IsRunningOnStartupThread())
                     showError();
                 else

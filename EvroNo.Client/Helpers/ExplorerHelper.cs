@@ -75,20 +75,20 @@ namespace EvroNo.Client.Helpers
 				ImageUrl = "/Images/Small/setup.png",
 				ExplorerItems = new ObservableCollection<ExplorerItemViewModel>
 				{
-					new ExplorerItemViewModel { DisplayName = "Preferences", ImageUrl = "/Images/Small/Preferences.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<PreferencesViewModel>() },
-					new ExplorerItemViewModel { DisplayName = "Change Password", ImageUrl = "/Images/Small/Lock.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<ChangePasswordViewModel>() },
-					new ExplorerItemViewModel { DisplayName = "Choose Columns", ImageUrl = "/Images/Small/Column.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<ChooseColumnsViewModel>() }
+					new ExplorerItemViewModel { DisplayName = "Preferences", ImageUrl = "/Images/Small/Preferences.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<PreferencesViewModel>() },
+					new ExplorerItemViewModel { DisplayName = "Change Password", ImageUrl = "/Images/Small/Lock.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<ChangePasswordViewModel>() },
+					new ExplorerItemViewModel { DisplayName = "Choose Columns", ImageUrl = "/Images/Small/Column.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<ChooseColumnsViewModel>() }
 				}
 			};
 			
 			// The administration pages are only added for members of the Administrators group.
 			if(user.Groups.Any(g => g.GroupId == Group.AdministratorsGroup.GroupId))
 			{
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Server", ImageUrl = "/Images/Small/Server.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<ServerViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Users", ImageUrl = "/Images/Small/User.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<UsersViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Groups", ImageUrl = "/Images/Small/Group.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<GroupsViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Cabinets", ImageUrl = "/Images/Small/Cabinet.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<CabinetsViewModel>() });
-				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Tags", ImageUrl = "/Images/Small/Tag.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernal.Get<MetadataFieldsViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Server", ImageUrl = "/Images/Small/Server.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<ServerViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Users", ImageUrl = "/Images/Small/User.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<UsersViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Groups", ImageUrl = "/Images/Small/Group.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<GroupsViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Cabinets", ImageUrl = "/Images/Small/Cabinet.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<CabinetsViewModel>() });
+				setupNode.ExplorerItems.Add(new ExplorerItemViewModel { DisplayName = "Tags", ImageUrl = "/Images/Small/Tag.png", Command = commands[Constants.CommandShowPage], CommandParameter = App.Kernel.Get<MetadataFieldsViewModel>() });
 			}
 
 			// Default selection is All Documents > Today. This relies on the child order above:

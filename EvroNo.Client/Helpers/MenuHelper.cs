@@ -48,21 +48,21 @@ namespace EvroNo.Client.Helpers
                                                                               DisplayName = "Preferences",
                                                                               ImageUrl = "/Images/Small/Preferences.png",
                                                                               Command = commands[Constants.CommandShowPage],
-                                                                              CommandParameter = App.Kernal.Get<PreferencesViewModel>()
+                                                                              CommandParameter = App.Kernel.Get<PreferencesViewModel>()
                                                                           },
                                                                       new MenuItemViewModel
                                                                           {
                                                                               DisplayName = "Change Password",
                                                                               ImageUrl = "/Images/Small/Lock.png",
                                                                               Command = commands[Constants.CommandShowPage],
-                                                                              CommandParameter = App.Kernal.Get<ChangePasswordViewModel>()
+                                                                              CommandParameter = App.Kernel.Get<ChangePasswordViewModel>()
                                                                           },
                                                                       new MenuItemViewModel
                                                                           {
                                                                               DisplayName = "Choose Columns",
                                                                               ImageUrl = "/Images/Small/Column.png",
                                                                               Command = commands[Constants.CommandShowPage],
-                                                                              CommandParameter = App.Kernal.Get<ChooseColumnsViewModel>()
+                                                                              CommandParameter = App.Kernel.Get<ChooseColumnsViewModel>()
                                                                           }
                                                                   }
                                               };
@@ -80,35 +80,35 @@ namespace EvroNo.Client.Helpers
                                                 DisplayName = "Server",
                                                 ImageUrl = "/Images/Small/Server.png",
                                                 Command = commands[Constants.CommandShowPage],
-                                                CommandParameter = App.Kernal.Get<ServerViewModel>()
+                                                CommandParameter = App.Kernel.Get<ServerViewModel>()
                                             });
                 setupMenu.MenuItems.Add(new MenuItemViewModel
                                             {
                                                 DisplayName = "Users",
                                                 ImageUrl = "/Images/Small/User.png",
                                                 Command = commands[Constants.CommandShowPage],
-                                                CommandParameter = App.Kernal.Get<UsersViewModel>()
+                                                CommandParameter = App.Kernel.Get<UsersViewModel>()
                                             });
                 setupMenu.MenuItems.Add(new MenuItemViewModel
                                             {
                                                 DisplayName = "Groups",
                                                 ImageUrl = "/Images/Small/Group.png",
                                                 Command = commands[Constants.CommandShowPage],
-                                                CommandParameter = App.Kernal.Get<GroupsViewModel>()
+                                                CommandParameter = App.Kernel.Get<GroupsViewModel>()
                                             });
                 setupMenu.MenuItems.Add(new MenuItemViewModel
                                             {
                                                 DisplayName = "Cabinets",
                                                 ImageUrl = "/Images/Small/Cabinet.png",
                                                 Command = commands[Constants.CommandShowPage],
-                                                CommandParameter = App.Kernal.Get<CabinetsViewModel>()
+                                                CommandParameter = App.Kernel.Get<CabinetsViewModel>()
                                             });
                 setupMenu.MenuItems.Add(new MenuItemViewModel
                                             {
                                                 DisplayName = "Tags",
                                                 ImageUrl = "/Images/Small/Tag.png",
                                                 Command = commands[Constants.CommandShowPage],
-                                                CommandParameter = App.Kernal.Get<MetadataFieldsViewModel>()
+                                                CommandParameter = App.Kernel.Get<MetadataFieldsViewModel>()
                                             });
             }
 

@@ -382,7 +382,7 @@ namespace EvroNo.Client.ViewModels
                 var batchEntry = IsBatchProcess ? _localData.BatchImportFiles.FirstOrDefault() : null;
                 var window = new TransferProgressWindow();
                 var vm =
-                    App.Kernal.Get<TransferProgressViewModel>();
+                    App.Kernel.Get<TransferProgressViewModel>();
                 // The dialog is modal, so the next batch entry starts only after the transfer
                 // window closes.
                 vm.Upload(new[] { documentInformation }, UploadSuccess);

@@ -57,7 +57,7 @@ namespace EvroNo.Client.ViewModels
 
 			foreach (Cabinet cabinet in cabinets)
 			{
-				CabinetViewModel cabinetViewModel = App.Kernal.Get<CabinetViewModel>(new Ninject.Parameters.ConstructorArgument("cabinet", cabinet));
+				CabinetViewModel cabinetViewModel = App.Kernel.Get<CabinetViewModel>(new Ninject.Parameters.ConstructorArgument("cabinet", cabinet));
 				newItems.Add(cabinetViewModel);
 			}
 
@@ -70,7 +70,7 @@ namespace EvroNo.Client.ViewModels
 		{
 			// A new, empty Cabinet opens the edit page in add mode; its Refresh uses the object as
 			// is instead of fetching it.
-			OnShowPage(App.Kernal.Get<CabinetViewModel>(new Ninject.Parameters.ConstructorArgument("cabinet", new Cabinet())));
+			OnShowPage(App.Kernel.Get<CabinetViewModel>(new Ninject.Parameters.ConstructorArgument("cabinet", new Cabinet())));
 		}
 
 		public override void DeleteItem()
@@ -123,7 +123,7 @@ namespace EvroNo.Client.ViewModels
 			};
 
 			TaskProgressWindow taskProgressWindow = new TaskProgressWindow();
-			TaskProgressViewModel taskProgressViewModel = App.Kernal.Get<TaskProgressViewModel>();
+			TaskProgressViewModel taskProgressViewModel = App.Kernel.Get<TaskProgressViewModel>();
 			// The task is started before the dialog opens; the dialog shows progress of work
 			// already under way.
 			taskProgressViewModel.StartTask(task);

@@ -306,7 +306,7 @@ namespace EvroNo.Client.ViewModels
 
       var selectedSearchResultRows = from SearchResultRowBase srr in _selectedSearchResults select srr;
 
-      var command = App.Kernal.Get<OpenDocumentCommand>();
+      var command = App.Kernel.Get<OpenDocumentCommand>();
       command.Execute(selectedSearchResultRows.ToArray());
     }
 
@@ -324,7 +324,7 @@ namespace EvroNo.Client.ViewModels
 
       var selectedSearchResultRows = from SearchResultRowBase srr in _selectedSearchResults select srr;
 
-      var command = App.Kernal.Get<EmailDocumentCommand>();
+      var command = App.Kernel.Get<EmailDocumentCommand>();
       command.Execute(selectedSearchResultRows.ToArray());
     }
 
@@ -341,7 +341,7 @@ namespace EvroNo.Client.ViewModels
       if (_selectedSearchResults.Count == 0) return;
 
       var selectedSearchResultRows = from SearchResultRowBase srr in _selectedSearchResults select srr;
-      var command = App.Kernal.Get<PrintDocumentCommand>();
+      var command = App.Kernel.Get<PrintDocumentCommand>();
       command.Execute(selectedSearchResultRows.ToArray());
     }
 
@@ -375,7 +375,7 @@ namespace EvroNo.Client.ViewModels
       }
       else
       {
-        var command = App.Kernal.Get<PdfEmailDocumentCommand>();
+        var command = App.Kernel.Get<PdfEmailDocumentCommand>();
         command.Execute(selectedSearchResultRows.ToArray());
       }
     }
@@ -393,7 +393,7 @@ namespace EvroNo.Client.ViewModels
       if (_selectedSearchResults.Count == 0) return;
 
       var selectedSearchResultRows = from SearchResultRowBase srr in _selectedSearchResults select srr;
-      var command = App.Kernal.Get<PrintPdfDocumentCommand>();
+      var command = App.Kernel.Get<PrintPdfDocumentCommand>();
       command.Execute(selectedSearchResultRows.ToArray());
     }
 
@@ -413,7 +413,7 @@ namespace EvroNo.Client.ViewModels
       if (_selectedSearchResult == null)
         return null;
 
-      var command = App.Kernal.Get<PreviewDocumentCommand>();
+      var command = App.Kernel.Get<PreviewDocumentCommand>();
 
       command.Execute(new[] { _selectedSearchResult });
       return Path.Combine(_localData.WorkingFolder, SelectedSearchResult.ServerFilename);
@@ -432,7 +432,7 @@ namespace EvroNo.Client.ViewModels
     {
       if (_selectedSearchResults.Count != 1) return;
 
-      OnShowPage(App.Kernal.Get<EditDocumentViewModel>(new Ninject.Parameters.ConstructorArgument("documentId", ((SearchResultRowBase)SelectedSearchResults[0]).DocumentId)));
+      OnShowPage(App.Kernel.Get<EditDocumentViewModel>(new Ninject.Parameters.ConstructorArgument("documentId", ((SearchResultRowBase)SelectedSearchResults[0]).DocumentId)));
     }
 
     public bool CanDeleteDocument
@@ -518,7 +518,7 @@ namespace EvroNo.Client.ViewModels
 
     public void AddDocument()
     {
-      var addDocumentViewModel = App.Kernal.Get<AddDocumentViewModel>(
+      var addDocumentViewModel = App.Kernel.Get<AddDocumentViewModel>(
         new Ninject.Parameters.ConstructorArgument("path", string.Empty),
         new Ninject.Parameters.ConstructorArgument("isBatchProcess", false));
 

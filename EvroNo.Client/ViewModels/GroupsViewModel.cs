@@ -47,7 +47,7 @@ namespace EvroNo.Client.ViewModels
             {
                 // Each group gets its own page resolved from the kernel, so the "group" argument
                 // name must match GroupViewModel's constructor parameter.
-                var page = App.Kernal.Get<GroupViewModel>(new ConstructorArgument("group", group));
+                var page = App.Kernel.Get<GroupViewModel>(new ConstructorArgument("group", group));
                 pages.Add(page);
             }
             Items = pages;
@@ -57,7 +57,7 @@ namespace EvroNo.Client.ViewModels
         {
             // A new Group is passed so the edit page takes its IsNew path and skips loading from
             // the server.
-            OnShowPage(App.Kernal.Get<GroupViewModel>(new ConstructorArgument("group", new Group())));
+            OnShowPage(App.Kernel.Get<GroupViewModel>(new ConstructorArgument("group", new Group())));
         }
 
         public override void DeleteItem()

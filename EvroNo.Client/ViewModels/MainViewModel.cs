@@ -97,8 +97,8 @@ namespace EvroNo.Client.ViewModels
                 { Client.Constants.CommandExit, new RelayCommand(fn => OnClose(true))},                
                 { Client.Constants.CommandCopy, null },
                 { Client.Constants.CommandPaste, null },
-                { Client.Constants.CommandShowAboutDialog, App.Kernal.Get<ShowAboutCommand>() },
-                { Client.Constants.CommandOpenFile, App.Kernal.Get<ShellOutCommand>() },
+                { Client.Constants.CommandShowAboutDialog, App.Kernel.Get<ShowAboutCommand>() },
+                { Client.Constants.CommandOpenFile, App.Kernel.Get<ShellOutCommand>() },
                 { Client.Constants.CommandShowPage, new RelayCommand(fn => ShowPage((PageViewModel)fn)) },
                 { Client.Constants.CommandPerformSearch, new RelayCommand( fn =>{ SearchText = string.Empty; PerformSearch((SearchQuery)fn);}) }
             };
@@ -110,7 +110,7 @@ namespace EvroNo.Client.ViewModels
             _localData.Load();
 
 
-            _documentsViewModel = App.Kernal.Get<DocumentsViewModel>();
+            _documentsViewModel = App.Kernel.Get<DocumentsViewModel>();
             RestoreWindow();
             RestoreLayout();
             
@@ -176,7 +176,7 @@ namespace EvroNo.Client.ViewModels
             if (_batchPreparationProgressViewModel == null)
             {
                 var dialog = new BatchPreparationProgressWindow();
-                _batchPreparationProgressViewModel = App.Kernal.Get<BatchPreparationProgressViewModel>();
+                _batchPreparationProgressViewModel = App.Kernel.Get<BatchPreparationProgressViewModel>();
                 _windowService.ShowWindow(dialog, _batchPreparationProgressViewModel);
             }
 
@@ -707,7 +707,7 @@ namespace EvroNo.Client.ViewModels
                                 _isUploading = true;
                                 _uploadingDocumentId = info.Document.DocumentId;
 
-                                var transferViewModel = App.Kernal.Get<TransferProgressViewModel>();
+                                var transferViewModel = App.Kernel.Get<TransferProgressViewModel>();
                                 transferViewModel.Upload(new[] { info }, SilentUploadSuccess, SilentUploadFailure);
 
                             }
@@ -726,7 +726,7 @@ namespace EvroNo.Client.ViewModels
                                 {
                                     WindowState = WindowState.Normal;
                                 }
-                                Application.Current.Dispatcher.Invoke(() => ShowPage(App.Kernal.Get<AddDocumentViewModel>(new ConstructorArgument("path", fileEvent.FullPath), new ConstructorArgument("isBatchProcess", false))));
+                                Application.Current.Dispatcher.Invoke(() => ShowPage(App.Kernel.Get<AddDocumentViewModel>(new ConstructorArgument("path", fileEvent.FullPath), new ConstructorArgument("isBatchProcess", false))));
                                 IsTopMost = false;
                             }
                             else
@@ -742,7 +742,7 @@ namespace EvroNo.Client.ViewModels
                                     {
                                         WindowState = WindowState.Normal;
                                     }
-                                    Application.Current.Dispatcher.Invoke(() => ShowPage(App.Kernal.Get<AddDocumentViewModel>(new ConstructorArgument("isBatchProcess", true), new ConstructorArgument("path", fileEvent.FullPath))));
+                                    Application.Current.Dispatcher.Invoke(() => ShowPage(App.Kernel.Get<AddDocumentViewModel>(new ConstructorArgument("isBatchProcess", true), new ConstructorArgument("path", fileEvent.FullPath))));
                                     IsTopMost = false;
                                 }
                             }

@@ -52,7 +52,7 @@ namespace EvroNo.Client.ViewModels
             var items = new ObservableCollection<PageViewModel>();
             foreach (MetadataField result in results)
             {
-                var fieldViewModel = App.Kernal.Get<MetadataFieldViewModel>(new ConstructorArgument("metadataField", result));
+                var fieldViewModel = App.Kernel.Get<MetadataFieldViewModel>(new ConstructorArgument("metadataField", result));
                 items.Add(fieldViewModel);
             }
 
@@ -63,7 +63,7 @@ namespace EvroNo.Client.ViewModels
         {
             // A blank MetadataField is taken as new, so the editor skips the server fetch and
             // allows picking the type.
-            OnShowPage(App.Kernal.Get<MetadataFieldViewModel>(new ConstructorArgument("metadataField", new MetadataField())));
+            OnShowPage(App.Kernel.Get<MetadataFieldViewModel>(new ConstructorArgument("metadataField", new MetadataField())));
         }
 
         public override void DeleteItem()

@@ -108,7 +108,7 @@ namespace EvroNo.Client.ViewModels
                 var selectableUg = new SelectableViewModel<GroupViewModel> 
                 { 
                     IsSelected = userGroups.Any(ug => ug.GroupId == localGroup.GroupId), 
-                    Item = App.Kernal.Get<GroupViewModel>(new Ninject.Parameters.ConstructorArgument("group", group)) 
+                    Item = App.Kernel.Get<GroupViewModel>(new Ninject.Parameters.ConstructorArgument("group", group)) 
                 };
                 selectableUg.Item.DisplayName = group.GroupName;
                 selectableUg.PropertyChanged += (sender, args) => { this.ChangesMade = true; };

@@ -41,7 +41,7 @@ namespace EvroNo.Client.ViewModels
             var items = new ObservableCollection<PageViewModel>();
             foreach (var user in users)
             {
-                var userViewModel = App.Kernal.Get<UserViewModel>(new ConstructorArgument("user", user));
+                var userViewModel = App.Kernel.Get<UserViewModel>(new ConstructorArgument("user", user));
                 items.Add(userViewModel);
             }
 
@@ -50,7 +50,7 @@ namespace EvroNo.Client.ViewModels
 
         public override void AddItem()
         {
-            OnShowPage(App.Kernal.Get<UserViewModel>(new ConstructorArgument("user", new User())));
+            OnShowPage(App.Kernel.Get<UserViewModel>(new ConstructorArgument("user", new User())));
         }
 
         public override void DeleteItem()

@@ -1,5 +1,5 @@
 // Stand-in for the Ninject dependency container: the kernel interface the EvroNo programs keep
-// in their static Kernal fields.
+// in their static Kernel fields.
 using Ninject.Parameters;
 using Ninject.Syntax;
 
