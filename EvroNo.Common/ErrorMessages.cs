@@ -78,7 +78,7 @@ namespace EvroNo.Common
 
         public static readonly string NotEnoughTempSpace = "Not enough disk space in temporary folder.";
         public static readonly string NoCabinetAvailable = "No cabinet is available.";
-        public static readonly string NoToolkitAvailable = "No file manager is available.";
+        public static readonly string NoFileManagerAvailable = "No file manager is available.";
         public static readonly string NoCabinetsAbleToSaveDocumentsTo = "No cabinets are available to save new documents to.";
 
         public static readonly string InvalidNameCharacters = "Invalid characters in name.";

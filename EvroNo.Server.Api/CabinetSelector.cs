@@ -35,7 +35,7 @@ namespace EvroNo.Server.Api
 			}
 			if (_fileManager == null)
 			{
-				return new Result<Cabinet>(ErrorMessages.NoToolkitAvailable);
+				return new Result<Cabinet>(ErrorMessages.NoFileManagerAvailable);
 			}
 
 			var cabinets = dataStore.Cabinets.GetAll().ToList();
